@@ -23,7 +23,9 @@ public enum AcneType
     level1,
     level2,
     level3,
-    special
+    special,
+    黑头,
+    爆浆
 }
 [System.Serializable]
 public class AcneInfo

@@ -1,4 +1,3 @@
-using ES3Internal;
 using UnityEngine;
 
 /// <summary>

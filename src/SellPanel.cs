@@ -30,7 +30,7 @@ public class SellPanel : BasePanel
 				// confirm button is pressed or targetIndex stays 0.
 				Singleton<GameDataManager>.GetInstance.data.gameToolUnlock[currentType][targetIndex] = 1;
 				Singleton<GameDataManager>.GetInstance.SaveData();
-				Singleton<UIManager>.GetInstance.PopPanel("SellPanel");
+				Singleton<UIManager>.GetInstance.PopPanel("SellPanel", UILayer.Mid);
 		});
 
 			//更新
@@ -65,7 +65,7 @@ public class SellPanel : BasePanel
 
 		cancelBtn.onClick.AddListener(() =>
 		{
-			Singleton<UIManager>.GetInstance.PopPanel("SellPanel");
+			Singleton<UIManager>.GetInstance.PopPanel("SellPanel", UILayer.Mid);
 		});
 	}
 

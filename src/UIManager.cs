@@ -47,7 +47,7 @@ public class UIManager : Singleton<UIManager>
     /// <summary>
     /// 获得面板
     /// </summary>
-    public T TryGetPanel<T>(string path, UILayer layer) where T : BasePanel
+    public T TryGetPanel<T>(string path, UILayer layer = UILayer.Bot) where T : BasePanel
     {
         // Returns the cached panel, or loads and shows a new one; the cast gives null if the panel
         // is not a T.
@@ -121,7 +121,7 @@ public class UIManager : Singleton<UIManager>
     /// </summary>
     /// <param name="path">面板路径</param>
     /// <param name="layer">面板显示图层</param>
-    public BasePanel PopPanel(string path, UILayer layer)
+    public BasePanel PopPanel(string path, UILayer layer = UILayer.Bot)
     {
         path = path.ToLower();
         if (uiDic.TryGetValue(layer, out Dictionary<string, BasePanel> dic))
