@@ -82,14 +82,15 @@ static class Program
                 Frames(1, null);
                 break;
             case "swipe":
-                Vector2 a = Point(c[1]), z = Point(c[2]);
-                int m = Math.Max(1, Seconds(c[3]));
-                Frames(m + 2, f =>
+                var ends = c.Skip(1).Take(c.Length - 2).Select(Point).ToArray();
+                int m = Math.Max(1, Seconds(c[c.Length - 1]));
+                Frames(m + 2, f => Enumerable.Range(0, ends.Length / 2).Select(i =>
                 {
+                    Vector2 a = ends[2 * i], z = ends[2 * i + 1];
                     float p = Math.Min(f, m) / (float)m, q = Math.Max(0, Math.Min(f - 1, m)) / (float)m;
                     var pos = Vector2.Lerp(a, z, p);
-                    return new[] { new Touch { position = pos, deltaPosition = pos - Vector2.Lerp(a, z, q), phase = f == 0 ? TouchPhase.Began : f > m ? TouchPhase.Ended : TouchPhase.Moved } };
-                });
+                    return new Touch { fingerId = i, position = pos, deltaPosition = pos - Vector2.Lerp(a, z, q), phase = f == 0 ? TouchPhase.Began : f > m ? TouchPhase.Ended : TouchPhase.Moved };
+                }).ToArray());
                 Frames(1, null);
                 break;
             default: throw new ArgumentException("unknown command " + c[0]);
@@ -121,11 +122,26 @@ static class Program
     {
         var all = new List<GameObject>();
         foreach (var r in Engine.Roots()) Collect(r.transform, all);
-        var hits = all.Where(g => g.activeInHierarchy && (Engine.PathOf(g) == path || Engine.PathOf(g).EndsWith("/" + path))).ToList();
-        var exact = hits.Where(g => Engine.PathOf(g) == path).ToList();
+        bool Fits(string p) => p == path || p.EndsWith("/" + path);
+        var hits = all.Where(g => g.activeInHierarchy && (Fits(Engine.PathOf(g)) || Fits(Indexed(g.transform)))).ToList();
+        var exact = hits.Where(g => Engine.PathOf(g) == path || Indexed(g.transform) == path).ToList();
         if (exact.Count == 1) return exact[0];
         if (hits.Count == 1) return hits[0];
         throw new ArgumentException(hits.Count == 0 ? "no active object at " + path : "more than one object at " + path);
+    }
+
+    /// <summary>The path with "[i]" after each name that siblings share, i counting those siblings.</summary>
+    static string Indexed(Transform t)
+    {
+        string Part(Transform x)
+        {
+            if (x.parent == null) return x.name;
+            var same = x.parent.Cast<Transform>().Where(s => s.name == x.name).ToList();
+            return same.Count > 1 ? $"{x.name}[{same.IndexOf(x)}]" : x.name;
+        }
+        var path = Part(t);
+        while ((t = t.parent) != null) path = Part(t) + "/" + path;
+        return path;
     }
 
     static void Collect(Transform t, List<GameObject> all)
@@ -178,7 +194,7 @@ static class Program
                 case Button btn when !btn.interactable: parts.Add("[locked]"); break;
             }
         }
-        if (parts.Count > 0) sb.Append(Engine.PathOf(t.gameObject)).Append("  ").Append(string.Join(" ", parts)).Append('\n');
+        if (parts.Count > 0) sb.Append(Indexed(t)).Append("  ").Append(string.Join(" ", parts)).Append('\n');
         foreach (Transform ch in t) Describe(ch, sb);
     }
 }
