@@ -228,7 +228,7 @@ public class GuidePanel : BasePanel
         await TaskUtil.WaitSecond(0.1f);
         vip_npcTrigger.gameObject.SetActive(true);
         var entry = new EventTrigger.Entry(); 
-        entry.eventID = EventTriggerType.PointerDown;
+        entry.eventID = EventTriggerType.PointerClick;
         entry.callback.AddListener(async (o) => 
         {
             if (vipIndex < vipStr.Length)
