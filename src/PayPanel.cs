@@ -128,9 +128,8 @@ public class PayPanel : BasePanel
                     print("这里写获得奖励的方法");
                     Singleton<GameDataManager>.GetInstance.data.Coins += Singleton<PayMgr>.GetInstance.totalCoins;
                     Singleton<GameDataManager>.GetInstance.SaveData();
-
+                    SingletonMono<GamePlay>.GetInstance.GamePlayFSM.Translate(GamePlayFSM.GameState.Idle);
                 }, null);
-                SingletonMono<GamePlay>.GetInstance.GamePlayFSM.Translate(GamePlayFSM.GameState.Idle);
             });
         });
         singleBtn.onClick.AddListener(() => {
