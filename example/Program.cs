@@ -116,16 +116,33 @@ static class Program
     static EventTrigger Trigger(string path) =>
         Resolve(path).GetComponent<EventTrigger>() ?? throw new ArgumentException("no EventTrigger at " + path);
 
-    /// <summary>A full scene path, or the end of one that only one active object has.</summary>
+    /// <summary>A full scene path, or the end of one that only one active object has. A step
+    /// `Name[i]` is the i-th child named Name of its parent (from 0, in sibling order).</summary>
     static GameObject Resolve(string path)
     {
         var all = new List<GameObject>();
         foreach (var r in Engine.Roots()) Collect(r.transform, all);
-        var hits = all.Where(g => g.activeInHierarchy && (Engine.PathOf(g) == path || Engine.PathOf(g).EndsWith("/" + path))).ToList();
-        var exact = hits.Where(g => Engine.PathOf(g) == path).ToList();
+        var steps = path.Split('/');
+        var hits = all.Where(g => g.activeInHierarchy && Matches(g.transform, steps, false)).ToList();
+        var exact = hits.Where(g => Matches(g.transform, steps, true)).ToList();
         if (exact.Count == 1) return exact[0];
         if (hits.Count == 1) return hits[0];
         throw new ArgumentException(hits.Count == 0 ? "no active object at " + path : "more than one object at " + path);
+    }
+
+    /// <summary>Whether the path of t ends with the steps (is them, when whole).</summary>
+    static bool Matches(Transform t, string[] steps, bool whole)
+    {
+        for (int k = steps.Length - 1; k >= 0; k--, t = t.parent)
+        {
+            if (t == null) return false;
+            if (t.name == steps[k]) continue;
+            var m = System.Text.RegularExpressions.Regex.Match(steps[k], @"^(.*)\[(\d+)\]$");
+            if (!m.Success || t.name != m.Groups[1].Value) return false;
+            var same = (t.parent == null ? Engine.Roots().Select(g => g.transform) : t.parent.Cast<Transform>()).Where(s => s.name == t.name).ToList();
+            if (same.IndexOf(t) != int.Parse(m.Groups[2].Value)) return false;
+        }
+        return !whole || t == null;
     }
 
     static void Collect(Transform t, List<GameObject> all)
