@@ -61,18 +61,20 @@ static class Program
             case "click":
                 var go = Resolve(c[1]);
                 var data = new PointerEventData(EventSystem.current) { position = ScreenPoint(go) };
-                if (go.GetComponent<Button>() is Button b) b.OnPointerClick(data);
-                else if (go.GetComponent<EventTrigger>() is EventTrigger t && go.activeInHierarchy) t.OnPointerClick(data);
+                if (go.GetComponent<Button>() is Button b) Engine.Guard(() => b.OnPointerClick(data));
+                else if (go.GetComponent<EventTrigger>() is EventTrigger t && go.activeInHierarchy) Engine.Guard(() => t.OnPointerClick(data));
                 else throw new ArgumentException("nothing to click at " + c[1]);
                 Frames(1, null);
                 break;
             case "down":
-                Trigger(c[1]).OnPointerDown(new PointerEventData(EventSystem.current) { position = ScreenPoint(Resolve(c[1])) });
+                var downAt = Trigger(c[1]);
+                Engine.Guard(() => downAt.OnPointerDown(new PointerEventData(EventSystem.current) { position = ScreenPoint(Resolve(c[1])) }));
                 Frames(1, null);
                 break;
             case "drag":
                 var to = new Vector2(float.Parse(c[2]), float.Parse(c[3]));
-                Trigger(c[1]).OnDrag(new PointerEventData(EventSystem.current) { position = to, dragging = true });
+                var dragAt = Trigger(c[1]);
+                Engine.Guard(() => dragAt.OnDrag(new PointerEventData(EventSystem.current) { position = to, dragging = true }));
                 Frames(1, null);
                 break;
             case "touch":
