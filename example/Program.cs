@@ -61,18 +61,20 @@ static class Program
             case "click":
                 var go = Resolve(c[1]);
                 var data = new PointerEventData(EventSystem.current) { position = ScreenPoint(go) };
-                if (go.GetComponent<Button>() is Button b) b.OnPointerClick(data);
-                else if (go.GetComponent<EventTrigger>() is EventTrigger t && go.activeInHierarchy) t.OnPointerClick(data);
+                if (go.GetComponent<Button>() is Button b) Engine.Guard(() => b.OnPointerClick(data));
+                else if (go.GetComponent<EventTrigger>() is EventTrigger t && go.activeInHierarchy) Engine.Guard(() => t.OnPointerClick(data));
                 else throw new ArgumentException("nothing to click at " + c[1]);
                 Frames(1, null);
                 break;
             case "down":
-                Trigger(c[1]).OnPointerDown(new PointerEventData(EventSystem.current) { position = ScreenPoint(Resolve(c[1])) });
+                var downAt = Trigger(c[1]);
+                Engine.Guard(() => downAt.OnPointerDown(new PointerEventData(EventSystem.current) { position = ScreenPoint(Resolve(c[1])) }));
                 Frames(1, null);
                 break;
             case "drag":
                 var to = new Vector2(float.Parse(c[2]), float.Parse(c[3]));
-                Trigger(c[1]).OnDrag(new PointerEventData(EventSystem.current) { position = to, dragging = true });
+                var dragAt = Trigger(c[1]);
+                Engine.Guard(() => dragAt.OnDrag(new PointerEventData(EventSystem.current) { position = to, dragging = true }));
                 Frames(1, null);
                 break;
             case "touch":
@@ -117,7 +119,8 @@ static class Program
     static EventTrigger Trigger(string path) =>
         Resolve(path).GetComponent<EventTrigger>() ?? throw new ArgumentException("no EventTrigger at " + path);
 
-    /// <summary>A full scene path, or the end of one that only one active object has.</summary>
+    /// <summary>A full scene path, or the end of one that only one active object has. A step
+    /// `Name[i]` is the i-th child named Name of its parent (from 0, in sibling order).</summary>
     static GameObject Resolve(string path)
     {
         var all = new List<GameObject>();
