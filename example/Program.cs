@@ -22,6 +22,7 @@ static class Program
         Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
         Console.OutputEncoding = Encoding.UTF8;
         TextReader input = Console.In;
+        var adds = new List<string>();
         for (int i = 0; i < args.Length; i++)
         {
             switch (args[i])
@@ -29,6 +30,8 @@ static class Program
                 case "--data": Application.persistentDataPath = Path.GetFullPath(args[++i]); break;
                 case "--lang": Application.systemLanguage = args[++i] == "zh" ? SystemLanguage.ChineseSimplified : SystemLanguage.English; break;
                 case "--ggtype": AdsActivity.ggtype = int.Parse(args[++i]); break;
+                case "--add": adds.Add(args[++i]); break;
+                case "--scripts": System.Reflection.Assembly.LoadFrom(Path.GetFullPath(args[++i])); break;
                 default: input = new StreamReader(args[i]); break;
             }
         }
@@ -36,6 +39,7 @@ static class Program
         SynchronizationContext.SetSynchronizationContext(Engine.Context);
         System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(GameManager).TypeHandle);
         Loader.LoadScene("Main");
+        foreach (var path in adds) Add(path);
         Frames(1, null);
         string line;
         while ((line = input.ReadLine()) != null)
@@ -92,8 +96,17 @@ static class Program
                 });
                 Frames(1, null);
                 break;
+            case "activity": AdsActivity.Answer(c[1]); Frames(1, null); break;
             default: throw new ArgumentException("unknown command " + c[0]);
         }
+    }
+
+    /// <summary>Places a clone of a prefab in the scene, a UI one under UICanvas, as a scene builder would.</summary>
+    static void Add(string path)
+    {
+        var prefab = Resources.Load(path) as GameObject ?? throw new ArgumentException("no prefab at " + path);
+        var go = UnityEngine.Object.Instantiate(prefab);
+        if (go.transform is RectTransform) go.transform.SetParent(GameObject.Find("UICanvas").transform, false);
     }
 
     static int Seconds(string s) => (int)Math.Round(float.Parse(s) / Engine.FrameTime);

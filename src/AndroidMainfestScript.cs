@@ -162,7 +162,7 @@ public class AndroidMainfestScript
                             strArray[i] = strArray[i].Replace(tjarry[1], rpconent);
                         }
                         
-                        else if(strArray[i]!="")
+                        else if(strArray[i]!="" && !tjarry[0].Equals("    Android"))
                         {
                             strArray[i] = strArray[i].Replace(tjarry[1], rpconent);
                         }

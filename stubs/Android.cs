@@ -50,7 +50,8 @@ namespace StandIn
             return null;
         }
 
-        static void Answer(string message) =>
+        /// <summary>The activity's message to the engine (UnitySendMessage), run on the next frame.</summary>
+        public static void Answer(string message) =>
             Engine.Context.Post(_ => UnityEngine.GameObject.Find("ADManager")?.SendMessage(message), null);
     }
 }
