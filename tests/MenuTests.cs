@@ -56,8 +56,8 @@ public class MenuTests
             "click Content/Good(Clone)[1]/Buy;wait 0.8;show;click Content/Good(Clone)[3]/Buy;show;click Msg/OK;" +
             "click StorePanel(Clone)/GetCoins;click Msg/Video;wait 0.3;click Msg/OK;click StorePanel(Clone)/Back;wait 0.3;show");
         var s = Screens(output);
-        Assert.Contains("Good(Clone)/Icon/Name  \"磨脚石\"", s[0]);
-        Assert.Contains("Good(Clone)/Icon/Cost/Text  \"300\"", s[0]);
+        Assert.Contains("Good(Clone)[1]/Icon/Name  \"磨脚石\"", s[0]);
+        Assert.Contains("Good(Clone)[1]/Icon/Cost/Text  \"300\"", s[0]);
         Assert.Contains("StorePanel(Clone)/Coins  \"700\"", s[1]);
         Assert.DoesNotContain("磨脚石", s[1]);
         Assert.Contains("Msg/Text  \"金币不足！\"", s[2]);

@@ -96,8 +96,8 @@ public class MiscTests
         var s = Screens(output);
         Assert.Contains("Small(Clone)/Loading  \"Loading\"", s[0]);
         Assert.Contains("Small(Clone)/Flash  \"Flash\"", s[0]);
-        Assert.Equal(3, Regex.Matches(s[0], @"LevelPanel\(Clone\)/Steps/Step\(Clone\)/Icon  sprite=step_icon").Count);
-        Assert.Equal(2, Regex.Matches(s[0], @"Step\(Clone\)/Link  sprite=step_link").Count);
+        Assert.Equal(3, Regex.Matches(s[0], @"LevelPanel\(Clone\)/Steps/Step\(Clone\)\[\d\]/Icon  sprite=step_icon").Count);
+        Assert.Equal(2, Regex.Matches(s[0], @"Step\(Clone\)\[\d\]/Link  sprite=step_link").Count);
         Assert.Contains("driver: yellow False,True,False", output);
         Assert.Contains("> click Small(Clone)/Buy\n[audio] one-shot click", output);
         Assert.DoesNotContain("Flash", s[1]);
