@@ -342,8 +342,7 @@ public class FeetSkinClear : SingletonMono<FeetSkinClear>, IClearActor
                         {
                             if (ClearStep==0)
                             {
-                                // The clip is picked by feetDataIndex, not toolIndex.
-                                SingletonMono<AudioManager>.GetInstance.FX.clip = data.tools[feetDataIndex].audio;
+                                SingletonMono<AudioManager>.GetInstance.FX.clip = data.tools[toolIndex].audio;
                                 SingletonMono<AudioManager>.GetInstance.FX.loop = false;
                                
                             }
