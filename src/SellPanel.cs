@@ -31,7 +31,6 @@ public class SellPanel : BasePanel
 				Singleton<GameDataManager>.GetInstance.data.gameToolUnlock[currentType][targetIndex] = 1;
 				Singleton<GameDataManager>.GetInstance.SaveData();
 				Singleton<UIManager>.GetInstance.PopPanel("SellPanel", UILayer.Mid);
-		});
 
 			//更新
 			RectTransform content = null;
@@ -61,6 +60,7 @@ public class SellPanel : BasePanel
 			{
 				content.GetChild(targetIndex).GetComponent<Button>().onClick.Invoke();
 			}
+			});
 		});
 
 		cancelBtn.onClick.AddListener(() =>
