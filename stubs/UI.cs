@@ -115,6 +115,7 @@ namespace UnityEngine.Events
     {
         public Object target;
         public string methodName;
+        public string argument;
     }
 
     /// <summary>Runtime listeners plus the persistent ones a prefab names; Invoke calls both.</summary>
@@ -123,8 +124,8 @@ namespace UnityEngine.Events
     {
         [SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 
-        internal void AddPersistentListener(Object target, string method) =>
-            m_PersistentCalls.Add(new PersistentCall { target = target, methodName = method });
+        internal void AddPersistentListener(Object target, string method, string argument) =>
+            m_PersistentCalls.Add(new PersistentCall { target = target, methodName = method, argument = argument });
 
         protected void InvokePersistent(object arg)
         {
@@ -133,6 +134,7 @@ namespace UnityEngine.Events
                 if (!call.target) continue;
                 var m = call.target.GetType().GetMethod(call.methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                 var ps = m.GetParameters();
+                if (ps.Length == 1 && call.argument != null) arg = Convert.ChangeType(call.argument, ps[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture);
                 StandIn.Engine.Guard(() => m.Invoke(call.target, ps.Length == 0 ? null : new[] { arg }));
             }
         }

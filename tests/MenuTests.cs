@@ -109,9 +109,10 @@ public class MenuTests
     }
 
     [Fact]
-    public void DebugToggleShowsAndHidesItsContentAndADragDoesNotToggleIt()
+    public void DebugToggleShowsAndHidesItsContentAndItsStateButtonsEnterStates()
     {
-        var output = HostRun.Run(HostRun.NewData(), ToMenu + "click Content/Feet;show;click Toggle;show;drag Toggle 300 400;show;click Toggle;show");
+        var output = HostRun.Run(HostRun.NewData(), ToMenu + "click Content/Feet;show;click Toggle;show;drag Toggle 300 400;show;click Toggle;show;" +
+            "click Toggle;click DebugPanel/Content/State4;wait 0.5;show;click DebugPanel/Content/State8;wait 0.3;show");
         var s = Screens(output);
         Assert.DoesNotContain("DebugPanel/Content", s[0]);
         Assert.Contains("DebugPanel/Content  texture=", s[1]);
@@ -119,6 +120,10 @@ public class MenuTests
         Assert.Contains("DebugPanel/Content  texture=", s[2]);
         Assert.DoesNotContain("DebugPanel/Content", s[3]);
         Assert.Contains("DebugPanel/Toggle/Text  \"ToggleOn\"", s[3]);
+        Assert.Contains("CuppingPanel(Clone)/Return", s[4]);
+        Assert.DoesNotContain("FeetSkinPanel", s[4]);
+        Assert.DoesNotContain("Msg/Text", s[4]);
+        Assert.Contains("Msg/Text  \"Erro\"", s[5]);
         Assert.DoesNotContain("[exception]", output);
     }
 }
