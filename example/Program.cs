@@ -100,6 +100,7 @@ static class Program
                 Frames(1, null);
                 break;
             case "activity": AdsActivity.Answer(c[1]); Frames(1, null); break;
+            case "key": Input.PressKey(Enum.Parse<KeyCode>(c[1])); Frames(1, null); break;
             default: throw new ArgumentException("unknown command " + c[0]);
         }
     }

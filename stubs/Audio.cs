@@ -52,8 +52,6 @@ namespace UnityEngine
     {
         public int maxParticles = 1000;
         public Vector3 shapeScale = Vector3.one;
-        bool playing;
-        public bool isPlaying => playing;
 
         /// <summary>Module views that read and write through to the system.</summary>
         public struct MainModule
@@ -69,8 +67,7 @@ namespace UnityEngine
         public MainModule main => new MainModule { ps = this };
         public ShapeModule shape => new ShapeModule { ps = this };
 
-        public void Play() => playing = true;
-        public void Stop() => playing = false;
+        public void Play() => Console.WriteLine($"[particles] play {name}");
 
         /// <summary>No particles are simulated, so none collide.</summary>
         public int GetCollisionEvents(GameObject go, List<ParticleCollisionEvent> collisionEvents)

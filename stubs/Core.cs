@@ -30,12 +30,6 @@ namespace UnityEngine
         public static void Destroy(Object obj) => Engine.Destroy(obj, 0);
         public static void Destroy(Object obj, float t) => Engine.Destroy(obj, t);
         public static void DontDestroyOnLoad(Object obj) => Engine.persistent.Add(obj);
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            foreach (var b in Engine.Behaviours())
-                if (b is T t && b.gameObject.activeInHierarchy) return t;
-            return null;
-        }
     }
 
     public sealed class GameObject : Object
@@ -181,7 +175,6 @@ namespace UnityEngine
             set => localPosition = parentT == null ? value : parentT.InverseTransformPoint(value);
         }
         public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
         public Vector3 right => rotation * Vector3.right;
@@ -219,7 +212,6 @@ namespace UnityEngine
             parentT.children.Remove(this);
             parentT.children.Insert(Math.Max(0, Math.Min(i, parentT.children.Count)), this);
         }
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
         /// <summary>Finds a child by name or "A/B" path, inactive ones too.</summary>
         public Transform Find(string path)
@@ -264,15 +256,11 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
         public void StopCoroutine(Coroutine c) { if (c != null) c.stopped = true; }
-        public void StopAllCoroutines() => Engine.StopCoroutines(this);
         public void Invoke(string methodName, float time) => Engine.Invoke(this, methodName, time);
         public static void print(object message) => Debug.Log(message);
     }
 
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)Activator.CreateInstance(typeof(T), true);
-    }
+    public class ScriptableObject : Object { }
 
     public class YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction

@@ -118,11 +118,6 @@ namespace StandIn
             return c;
         }
 
-        internal static void StopCoroutines(MonoBehaviour mb)
-        {
-            foreach (var c in coroutines) if (c.owner == (object)mb) c.stopped = true;
-        }
-
         static void Advance(Coroutine c)
         {
             c.frame = frameCount;

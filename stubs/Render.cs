@@ -142,7 +142,6 @@ namespace UnityEngine
         public void SetTexture(int id, Texture t) => SetTexture(Shader.NameOf(id), t);
         public Texture GetTexture(string n) => textures.TryGetValue(n, out var t) ? t : null;
         public Texture GetTexture(int id) => GetTexture(Shader.NameOf(id));
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
         internal bool Has(string n) => vectors.ContainsKey(n);
     }
 
@@ -151,7 +150,6 @@ namespace UnityEngine
         public bool enabled = true;
         [SerializeField] Material m_Material;
         bool instanced;
-        public Material sharedMaterial { get => m_Material; set { m_Material = value; instanced = false; } }
         /// <summary>The renderer's own copy of the material the prefab gives it.</summary>
         public Material material
         {

@@ -77,7 +77,7 @@ namespace UnityEngine
         public TouchPhase phase;
     }
 
-    public enum KeyCode { None, Space, Return, Escape }
+    public enum KeyCode { None, Space }
 
     /// <summary>Set by the host each frame; as on a phone, the mouse follows the first touch.</summary>
     public static class Input
@@ -87,7 +87,6 @@ namespace UnityEngine
         static bool buttonDown;
         public static Vector3 mousePosition { get; private set; }
         public static Touch[] touches => (Touch[])current.Clone();
-        public static int touchCount => current.Length;
 
         public static void SetTouches(params Touch[] t)
         {

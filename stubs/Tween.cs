@@ -22,7 +22,6 @@ namespace DG.Tweening
         internal bool playing = true, killed;
         internal Action<float> apply;
         internal Action swap;
-        internal TweenCallback onComplete;
 
         /// <summary>Sets the value for the progress of the whole tween, loops and yoyo included.</summary>
         internal void Evaluate()
@@ -45,20 +44,15 @@ namespace DG.Tweening
         }
         public void Play() { playing = true; DOTween.Add(this); }
         public void Pause() => playing = false;
-        public void Kill(bool complete = false) { if (complete) Complete(); killed = true; }
-        public void Complete()
+        internal void Complete()
         {
             if (loops < 0) elapsed = duration; else elapsed = duration * loops;
             Evaluate();
             killed = true;
-            onComplete?.Invoke();
         }
-        public bool IsActive() => !killed;
-        public bool IsPlaying() => playing && !killed;
     }
 
     public class Tweener : Tween { }
-    public delegate void TweenCallback();
     public delegate void DOSetter<in T>(T pNewValue);
 
     public static class DOTween
@@ -91,7 +85,7 @@ namespace DG.Tweening
                 if (!t.playing) continue;
                 t.elapsed += dt;
                 Engine.Guard(t.Evaluate);
-                if (t.Finished) { tweens.Remove(t); t.killed = true; t.onComplete?.Invoke(); }
+                if (t.Finished) { tweens.Remove(t); t.killed = true; }
             }
         }
 
@@ -136,11 +130,6 @@ namespace DG.Tweening
         public static T From<T>(this T t) where T : Tween
         {
             t.swap?.Invoke();
-            return t;
-        }
-        public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
-        {
-            t.onComplete = action;
             return t;
         }
     }
