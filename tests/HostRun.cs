@@ -1,6 +1,10 @@
 using System.Diagnostics;
+using Xunit;
 using System.IO;
 using System.Text.RegularExpressions;
+
+// The tests run one after another: each host keeps its frames in step with the wall clock.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>Runs the host as its own process (the game keeps static singletons, so a scene loads once
 /// a process) on a few commands, and returns what it printed.</summary>
