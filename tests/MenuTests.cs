@@ -1,3 +1,5 @@
+using System.Text.RegularExpressions;
+using UnityEngine;
 using System.Linq;
 using Xunit;
 
@@ -92,16 +94,18 @@ public class MenuTests
     }
 
     [Fact]
-    public void NotificationClosesOnOkShowsAgainAndItsVideoPaysOutsideTheShopToo()
+    public void NotificationShowsItsTextOkClosesItAndRunsItsPendingActionOnce()
     {
         var data = HostRun.NewData();
-        var output = HostRun.Run(data, ToMenu + "click Content/More;show;click Msg/OK;show;click Content/More;show;click Msg/Video;wait 0.3;show");
+        var scripts = $"--scripts \"{typeof(MenuTests).Assembly.Location}\" --add test/Notify";
+        var output = HostRun.Run(data, "wait 2;show;click Msg/OK;show;click WelcomePanel(Clone)/Start;wait 1;click MissionPanel(Clone)/Confirm;wait 1;" +
+            "click Content/More;show;click Msg/OK;click Content/More;click Msg/Video;wait 0.3;show", scripts);
         var s = Screens(output);
-        Assert.Contains("NotificationPanel(Clone)/Msg/Text  \"Erro\"", s[0]);
+        Assert.Contains("NotificationPanel(Clone)/Msg/Text  \"driver message\"", s[0]);
         Assert.Contains("NotificationPanel(Clone)/Msg/OK", s[0]);
         Assert.DoesNotContain("NotificationPanel", s[1]);
-        Assert.Contains("ServiceSelectPanel(Clone)/Close", s[1]);
         Assert.Contains("NotificationPanel(Clone)/Msg/Text  \"Erro\"", s[2]);
+        Assert.Single(Regex.Matches(output, "driver: pending action"));
         // The video button refreshes a StorePanel that is not open here: the game's exception is
         // logged, the reward still comes and the game goes on.
         Assert.Equal(4, s.Length);
@@ -126,4 +130,11 @@ public class MenuTests
         Assert.Contains("Msg/Text  \"Erro\"", s[5]);
         Assert.DoesNotContain("[exception]", output);
     }
+}
+
+/// <summary>Stands for a script that raises a message with a pending action.</summary>
+public class NotifyDriver : MonoBehaviour
+{
+    void Start() => Invoke(nameof(Go), 1.6f);
+    void Go() => UIManager.NotificationMsg("driver message", () => Debug.Log("driver: pending action"));
 }
