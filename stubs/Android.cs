@@ -12,7 +12,6 @@ namespace UnityEngine
         public AndroidJavaObject(string className) { this.className = className; }
 
         public T Call<T>(string method, params object[] args) => (T)AdsActivity.Call(className, method, args);
-        public void Call(string method, params object[] args) => AdsActivity.Call(className, method, args);
         public void Dispose() => Console.Out.Flush();
     }
 

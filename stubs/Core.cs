@@ -113,7 +113,7 @@ namespace UnityEngine
             foreach (var go in Engine.Objects())
             {
                 if (go.hidden || !go.activeInHierarchy) continue;
-                if (name.Contains('/') ? Engine.PathOf(go).EndsWith(name) : go.name == name) return go;
+                if (go.name == name) return go;
             }
             return null;
         }
@@ -147,7 +147,6 @@ namespace UnityEngine
             foreach (var ch in t.children.ToArray())
                 foreach (var x in Walk(ch, inactive)) yield return x;
         }
-        public void SendMessage(string methodName, object value = null) => gameObject.SendMessage(methodName, value);
     }
 
     public class Transform : Component, IEnumerable
@@ -271,11 +270,10 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        internal IEnumerator routine;
         internal float resumeAt;
         internal bool stopped, done;
         internal int frame;
-        internal Coroutine waitFor;
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }

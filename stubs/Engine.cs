@@ -111,31 +111,20 @@ namespace StandIn
 
         internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine)
         {
-            var c = new Coroutine { owner = mb };
-            c.stack.Push(routine);
+            var c = new Coroutine { owner = mb, routine = routine };
             Advance(c);
             if (!c.done) coroutines.Add(c);
             return c;
         }
 
+        /// <summary>Runs the routine to its next yield: null waits a frame, WaitForSeconds its time.</summary>
         static void Advance(Coroutine c)
         {
             c.frame = frameCount;
-            while (true)
-            {
-                if (c.stack.Count == 0) { c.done = true; return; }
-                var top = c.stack.Peek();
-                bool moved = false;
-                Guard(() => moved = top.MoveNext());
-                if (!moved) { c.stack.Pop(); continue; }
-                switch (top.Current)
-                {
-                    case WaitForSeconds w: c.resumeAt = Time.time + w.seconds; return;
-                    case IEnumerator inner: c.stack.Push(inner); continue;
-                    case Coroutine other: c.waitFor = other; return;
-                    default: c.resumeAt = Time.time; return;
-                }
-            }
+            bool moved = false;
+            Guard(() => moved = c.routine.MoveNext());
+            if (!moved) c.done = true;
+            else c.resumeAt = c.routine.Current is WaitForSeconds w ? Time.time + w.seconds : Time.time;
         }
 
         internal static void Invoke(MonoBehaviour mb, string method, float t) => invokes.Add((mb, method, Time.time + t));
@@ -188,8 +177,6 @@ namespace StandIn
             {
                 if (c.stopped || c.done || !c.owner || !c.owner.gameObject.activeInHierarchy) { coroutines.Remove(c); continue; }
                 if (c.frame == frameCount || Time.time < c.resumeAt) continue;
-                if (c.waitFor != null && !c.waitFor.done && !c.waitFor.stopped) continue;
-                c.waitFor = null;
                 Advance(c);
                 if (c.done) coroutines.Remove(c);
             }

@@ -43,7 +43,6 @@ namespace UnityEngine
             oneChannel = format == TextureFormat.R8 || format == TextureFormat.RFloat || format == TextureFormat.RHalf;
         }
         public Color GetPixel(int x, int y) => Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
-        public Color[] GetPixels() => (Color[])Pixels.Clone();
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
             var r = new Color[blockWidth * blockHeight];
@@ -125,15 +124,10 @@ namespace UnityEngine
 
         public bool HasProperty(string n) => floats.ContainsKey(n) || vectors.ContainsKey(n) || textures.ContainsKey(n);
         public void SetFloat(string n, float v) => floats[n] = v;
-        public void SetFloat(int id, float v) => SetFloat(Shader.NameOf(id), v);
         public float GetFloat(string n) => floats.TryGetValue(n, out var v) ? v : 0;
-        public float GetFloat(int id) => GetFloat(Shader.NameOf(id));
         public void SetInt(string n, int v) => floats[n] = v;
-        public int GetInt(string n) => (int)GetFloat(n);
         public void SetVector(string n, Vector4 v) => vectors[n] = v;
-        public void SetVector(int id, Vector4 v) => SetVector(Shader.NameOf(id), v);
         public Vector4 GetVector(string n) => vectors.TryGetValue(n, out var v) ? v : default;
-        public Vector4 GetVector(int id) => GetVector(Shader.NameOf(id));
         public void SetColor(string n, Color c) => vectors[n] = c;
         public void SetColor(int id, Color c) => SetColor(Shader.NameOf(id), c);
         public Color GetColor(string n) => GetVector(n);

@@ -59,7 +59,6 @@ namespace UnityEngine
         public static void Log(object message) => Console.WriteLine(message);
         public static void LogFormat(string format, params object[] args) => Console.WriteLine(format, args);
         public static void LogWarning(object message) => Console.WriteLine("[warning] " + message);
-        public static void LogError(object message) => Console.WriteLine("[error] " + message);
     }
 
     public static class Handheld

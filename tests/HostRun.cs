@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using Xunit;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 
 // The tests run one after another: each host keeps its frames in step with the wall clock.
@@ -33,6 +34,10 @@ static class HostRun
         if (!p.WaitForExit(300_000)) p.Kill(true);
         return output.Result + err.Result;
     }
+
+    /// <summary>The screens printed by `show`, in order, each up to its closing line.</summary>
+    public static string[] Screens(string output) =>
+        output.Split("--- screen").Skip(1).Select(s => s.Substring(0, s.IndexOf("\n---\n") + 1)).ToArray();
 
     /// <summary>The last screen printed by `show`.</summary>
     public static string LastScreen(string output)

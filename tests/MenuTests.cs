@@ -7,17 +7,13 @@ public class MenuTests
 {
     const string ToMenu = "wait 1.5;click WelcomePanel(Clone)/Start;wait 1;click MissionPanel(Clone)/Confirm;wait 1;";
 
-    /// <summary>The screens printed by `show`, in order.</summary>
-    static string[] Screens(string output) =>
-        output.Split("--- screen").Skip(1).Select(s => s.Substring(0, s.IndexOf("\n---\n") + 1)).ToArray();
-
     [Fact]
     public void TechnicianScreenShowsEachTechnicianAndLeadsToTheMenuOrBack()
     {
         var output = HostRun.Run(HostRun.NewData(), "wait 1.5;click WelcomePanel(Clone)/Start;wait 1;show;" +
             "click MissionPanel(Clone)/Skiller2;show;click MissionPanel(Clone)/Confirm;wait 1;show;" +
             "click ServiceSelectPanel(Clone)/Close;wait 1;click MissionPanel(Clone)/Back;wait 0.6;show");
-        var s = Screens(output);
+        var s = HostRun.Screens(output);
         Assert.Contains("MissionPanel(Clone)/Bg/Pic  sprite=skiller_0", s[0]);
         Assert.Contains("MissionPanel(Clone)/Skiller0  sprite=skiller_sel", s[0]);
         Assert.Contains("MissionPanel(Clone)/Bg  sprite=skiller_2", s[1]);
@@ -42,7 +38,7 @@ public class MenuTests
             "click Content/More;show;click Msg/OK;click Content/VIPRoom;show;" +
             "click VIPPanel(Clone)/Start;wait 0.6;click MissionPanel(Clone)/Confirm;wait 1;click Content/Pay;show";
         var output = HostRun.Run(HostRun.NewData(), cmds);
-        var s = Screens(output);
+        var s = HostRun.Screens(output);
         for (int i = 0; i < steps.Length; i++) Assert.Contains($"{steps[i].Item2}(Clone)/Return", s[i]);
         Assert.Contains("NotificationPanel(Clone)/Msg/Text  \"Erro\"", s[5]);
         Assert.Contains("VIPPanel(Clone)/Start", s[6]);
@@ -57,7 +53,7 @@ public class MenuTests
         var output = HostRun.Run(data, "wait 1.5;click WelcomePanel(Clone)/Store;wait 0.3;show;" +
             "click Content/Good(Clone)[1]/Buy;wait 0.8;show;click Content/Good(Clone)[3]/Buy;show;click Msg/OK;" +
             "click StorePanel(Clone)/GetCoins;click Msg/Video;wait 0.3;click Msg/OK;click StorePanel(Clone)/Back;wait 0.3;show");
-        var s = Screens(output);
+        var s = HostRun.Screens(output);
         Assert.Contains("Good(Clone)[1]/Icon/Name  \"磨脚石\"", s[0]);
         Assert.Contains("Good(Clone)[1]/Icon/Cost/Text  \"300\"", s[0]);
         Assert.Contains("StorePanel(Clone)/Coins  \"700\"", s[1]);
@@ -79,7 +75,7 @@ public class MenuTests
         var output = HostRun.Run(data, ToMenu + "click Content/Feet;click FeetSkinPanel(Clone)/Setting;show;" +
             "click Dialog/Sound;click Dialog/Music;click Dialog/Vibrate;show;click SettingPanel(Clone);wait 0.3;show;" +
             "click FeetSkinPanel(Clone)/Return;wait 1;click Content/Pay");
-        var s = Screens(output);
+        var s = HostRun.Screens(output);
         foreach (var b in new[] { "Sound", "Music", "Vibrate" })
         {
             Assert.Contains($"SettingPanel(Clone)/Dialog/{b}  sprite=btn_on", s[0]);
@@ -100,7 +96,7 @@ public class MenuTests
         var scripts = $"--scripts \"{typeof(MenuTests).Assembly.Location}\" --add test/Notify";
         var output = HostRun.Run(data, "wait 2;show;click Msg/OK;show;click WelcomePanel(Clone)/Start;wait 1;click MissionPanel(Clone)/Confirm;wait 1;" +
             "click Content/More;show;click Msg/OK;click Content/More;click Msg/Video;wait 0.3;show", scripts);
-        var s = Screens(output);
+        var s = HostRun.Screens(output);
         Assert.Contains("NotificationPanel(Clone)/Msg/Text  \"driver message\"", s[0]);
         Assert.Contains("NotificationPanel(Clone)/Msg/OK", s[0]);
         Assert.DoesNotContain("NotificationPanel", s[1]);
@@ -117,7 +113,7 @@ public class MenuTests
     {
         var output = HostRun.Run(HostRun.NewData(), ToMenu + "click Content/Feet;show;click Toggle;show;drag Toggle 300 400;show;click Toggle;show;" +
             "click Toggle;click DebugPanel/Content/State4;wait 0.5;show;click DebugPanel/Content/State8;wait 0.3;show");
-        var s = Screens(output);
+        var s = HostRun.Screens(output);
         Assert.DoesNotContain("DebugPanel/Content", s[0]);
         Assert.Contains("DebugPanel/Content  texture=", s[1]);
         Assert.Contains("DebugPanel/Toggle/Text  \"ToggleOff\"", s[1]);

@@ -12,8 +12,6 @@ public class MiscTests
 {
     static readonly string Scripts = $"--scripts \"{typeof(MiscTests).Assembly.Location}\" ";
 
-    static string[] Screens(string output) => output.Split("--- screen").Skip(1).ToArray();
-
     [Fact]
     public void AdsBridgeSpacesInterstitialsAnswersTheActivityAndStaysQuietWhenAdsAreOff()
     {
@@ -93,7 +91,7 @@ public class MiscTests
     public void SmallBehavioursClickSoundHideDestroyAndStepStrip()
     {
         var output = HostRun.Run(HostRun.NewData(), "wait 0.5;show;click Small(Clone)/Buy;wait 0.7;show;wait 1;show", Scripts + "--add test/Small");
-        var s = Screens(output);
+        var s = HostRun.Screens(output);
         Assert.Contains("Small(Clone)/Loading  \"Loading\"", s[0]);
         Assert.Contains("Small(Clone)/Flash  \"Flash\"", s[0]);
         Assert.Equal(3, Regex.Matches(s[0], @"LevelPanel\(Clone\)/Steps/Step\(Clone\)\[\d\]/Icon  sprite=step_icon").Count);

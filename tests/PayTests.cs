@@ -10,14 +10,13 @@ public class PayTests
     const string Scratch = "click Content/Scratch;wait 0.5;click SellPanel(Clone)/Cancel;wait 0.2;" +
         "swipe @Back(Clone)/Skin+-100,0 @Back(Clone)/Skin+100,50 4.3;wait 2.1;";
 
-    static string[] Screens(string output) => output.Split("--- screen").Skip(1).ToArray();
     static int Shown(string screen, string path) => int.Parse(Regex.Match(screen, Regex.Escape(path) + @"\s+""(\d+)""").Groups[1].Value);
 
     [Fact]
     public void RecommendationOffersAServiceNotDoneYetAndStartEntersIt()
     {
         var output = HostRun.Run(HostRun.NewData(), Menu + Scratch + "show;click RecommendPanel(Clone)/Bg/Start;wait 0.5;show");
-        var offered = Regex.Match(Screens(output)[0], @"RecommendPanel\(Clone\)/Bg/Avatar\s+sprite=rec_(\w+)").Groups[1].Value;
+        var offered = Regex.Match(HostRun.Screens(output)[0], @"RecommendPanel\(Clone\)/Bg/Avatar\s+sprite=rec_(\w+)").Groups[1].Value;
         var (state, panel) = offered switch
         {
             "feet" => ("FEETSKIN", "FeetSkinPanel"), "acne" => ("ACNE", "FaceAcnePanel"),
@@ -51,7 +50,7 @@ public class PayTests
         var output = HostRun.Run(data, Menu + Scratch + "click RecommendPanel(Clone)/Bg/No;wait 0.6;show;wait 1.6;show;" +
             "click PayPanel(Clone)/Single;wait 1.2;show;" +
             Scratch + "click RecommendPanel(Clone)/Bg/No;wait 2.2;show;click PayPanel(Clone)/Double;wait 1.2;show");
-        var s = Screens(output);
+        var s = HostRun.Screens(output);
         var fee = Shown(s[0], "ServiceItem(Clone)/Icon/Fee");
         Assert.Contains("ServiceItem(Clone)/Icon  sprite=pay_scratch", s[0]);
         Assert.Contains("ToolItem(Clone)/Icon  sprite=scrach_horn", s[0]);

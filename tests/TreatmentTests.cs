@@ -14,9 +14,6 @@ public class TreatmentTests
         string.Concat(new[] { ("Heel", 260, 116), ("Ball", 260, 116), ("Toe", 175, 72) }.SelectMany(p =>
             new[] { -p.Item3, 0, p.Item3 }.Select(dy => $"swipe @{p.Item1}+-{p.Item2},{dy} @{p.Item1}+{p.Item2},{dy} 0.3;")));
 
-    /// <summary>The screens printed by `show`, in order.</summary>
-    static string[] Screens(string output) => output.Split("--- screen").Skip(1).Select(s => s.Substring(0, s.IndexOf("---\n"))).ToArray();
-
     /// <summary>The log from the echo of one command to the echo of the next.</summary>
     static string Step(string output, string command, bool last = false)
     {
@@ -40,7 +37,7 @@ public class TreatmentTests
         // `click` on an object without a button answers "nothing to click" when the object exists.
         var output = HostRun.Run(HostRun.NewData(), Menu + "click Content/Feet;wait 0.3;show;down GuidePanel(Clone)/FeetGuide;show;" +
             ScrapeFoot() + "wait 1.2;click WinFX(Clone);wait 2;show;click RecommendPanel(Clone)/Bg/No;wait 0.2;show");
-        var screens = Screens(output);
+        var screens = HostRun.Screens(output);
         Assert.Contains("GameTool[0]", Step(output, "click Content/Feet"));
         Assert.Contains("ToolBtn(Clone)[0]  sprite=tool_slot\n", screens[0]);
         Assert.Equal(4, Regex.Matches(screens[0], @"ToolBtn\(Clone\)\[\d\]  sprite=tool_slot \[locked\]").Count);
@@ -60,7 +57,7 @@ public class TreatmentTests
         var output = HostRun.Run(HostRun.NewData(), Menu + "click Content/Acne;wait 1.5;show;down FaceGuide/Pointer;wait 0.7;show;" +
             "touch @Acne(Clone) 0.1;touch @Acne(Clone)+-60,0 @Acne(Clone)+60,0 2.3;show;" +
             "click WinFX(Clone);wait 2;click WinFX(Clone);show;click RecommendPanel(Clone)/Bg/No;wait 0.2;show");
-        var screens = Screens(output);
+        var screens = HostRun.Screens(output);
         // The first play places one pimple and points the guide at it.
         Assert.Contains("FaceGuide/Text  \"点击一个痘痘可拉近视角\"", screens[0]);
         Assert.Contains("FaceGuide/Text  \" 试试双指挤压痘痘\"", screens[1]);
@@ -85,7 +82,7 @@ public class TreatmentTests
         var output = HostRun.Run(data, Menu + "click Content/Feet;wait 0.3;down GuidePanel(Clone)/FeetGuide;" +
             Again + "click SellPanel(Clone)/Cancel;wait 1.1;show;" + Again + "click SellPanel(Clone)/Confirm;wait 1.1;show;" +
             "swipe 600,1690 600,460 0.3");
-        var screens = Screens(output);
+        var screens = HostRun.Screens(output);
         // A second play shows no guide, but offers a locked tool; Cancel closes the offer.
         Assert.DoesNotContain("GuidePanel", screens[0]);
         Assert.Matches("SellPanel\\(Clone\\)/Info  \"看视频免费解锁.+\"", screens[0]);
