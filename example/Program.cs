@@ -31,7 +31,7 @@ static class Program
                 case "--lang": Application.systemLanguage = args[++i] == "zh" ? SystemLanguage.ChineseSimplified : SystemLanguage.English; break;
                 case "--ggtype": AdsActivity.ggtype = int.Parse(args[++i]); break;
                 case "--add": adds.Add(args[++i]); break;
-                case "--scripts": System.Reflection.Assembly.LoadFrom(Path.GetFullPath(args[++i])); break;
+                case "--video": AdsActivity.video = args[++i]; break;
                 default: input = new StreamReader(args[i]); break;
             }
         }

@@ -30,6 +30,8 @@ namespace StandIn
     public static class AdsActivity
     {
         public static int ggtype = 1;
+        /// <summary>How a rewarded video ends: complete, close or failed.</summary>
+        public static string video = "complete";
 
         internal static object Call(string cls, string method, object[] args)
         {
@@ -42,7 +44,7 @@ namespace StandIn
             Console.WriteLine($"[ads] {method}{(args != null && args.Length > 0 ? " " + string.Join(" ", args) : "")}");
             switch (method)
             {
-                case "showVideo": Answer("onVideoComplete"); break;
+                case "showVideo": Answer("onVideo" + char.ToUpper(video[0]) + video.Substring(1)); break;
                 case "enterVivoGameCenter": Answer("enterVivoGameCenterSucccess"); break;
                 case "exitGame": Answer("unityExitGame"); break;
             }

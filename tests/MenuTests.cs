@@ -69,6 +69,22 @@ public class MenuTests
     }
 
     [Fact]
+    public void AVideoClosedEarlyOrFailedGivesNoCoinsAndNoTool()
+    {
+        var data = HostRun.NewData();
+        var closed = HostRun.Run(data, "wait 1.5;click WelcomePanel(Clone)/Store;wait 0.3;click StorePanel(Clone)/GetCoins;click Msg/Video;wait 0.3;show", "--video close");
+        Assert.Contains("[ads] androidToast 未观看完整视频无法获得奖励", closed);
+        Assert.Equal(1000, HostRun.Coins(closed));
+        var failed = HostRun.Run(data, ToMenu + "click Content/Feet;wait 0.3;down GuidePanel(Clone)/FeetGuide;click FeetSkinPanel(Clone)/Return;wait 1;" +
+            "click Content/Feet;wait 0.3;click SellPanel(Clone)/Confirm;wait 1.1;show", "--video failed");
+        Assert.Contains("[ads] androidToast 暂时无广告", failed);
+        Assert.Equal(4, Regex.Matches(HostRun.LastScreen(failed), @"\[locked\]").Count);
+        Assert.Contains("\"Coins\":1000,", HostRun.Save(data));
+        Assert.Contains("\"gameToolUnlock\":[[1,0,0,0,0],", HostRun.Save(data));
+        Assert.DoesNotContain("[exception]", closed + failed);
+    }
+
+    [Fact]
     public void SettingsFromATreatmentToggleIconsMuteAudioSaveAndCloseOnAClickOutside()
     {
         var data = HostRun.NewData();
@@ -93,9 +109,8 @@ public class MenuTests
     public void NotificationShowsItsTextOkClosesItAndRunsItsPendingActionOnce()
     {
         var data = HostRun.NewData();
-        var scripts = $"--scripts \"{typeof(MenuTests).Assembly.Location}\" --add test/Notify";
         var output = HostRun.Run(data, "wait 2;show;click Msg/OK;show;click WelcomePanel(Clone)/Start;wait 1;click MissionPanel(Clone)/Confirm;wait 1;" +
-            "click Content/More;show;click Msg/OK;click Content/More;click Msg/Video;wait 0.3;show", scripts);
+            "click Content/More;show;click Msg/OK;click Content/More;click Msg/Video;wait 0.3;show", "--add example/Notify");
         var s = HostRun.Screens(output);
         Assert.Contains("NotificationPanel(Clone)/Msg/Text  \"driver message\"", s[0]);
         Assert.Contains("NotificationPanel(Clone)/Msg/OK", s[0]);
@@ -126,11 +141,4 @@ public class MenuTests
         Assert.Contains("Msg/Text  \"Erro\"", s[5]);
         Assert.DoesNotContain("[exception]", output);
     }
-}
-
-/// <summary>Stands for a script that raises a message with a pending action.</summary>
-public class NotifyDriver : MonoBehaviour
-{
-    void Start() => Invoke(nameof(Go), 1.6f);
-    void Go() => UIManager.NotificationMsg("driver message", () => Debug.Log("driver: pending action"));
 }

@@ -1,23 +1,17 @@
 using System.IO;
-using System.Linq;
 using System.Text.RegularExpressions;
-using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>Ads bridge, language, build settings tool, small behaviours and development scripts, each
-/// placed in the scene from tests/data with the host's --add. The drivers below stand for the scene
-/// builder's scripts that call what no game script calls; the host loads them with --scripts.</summary>
+/// placed in the scene from the host's example prefabs with --add.</summary>
 public class MiscTests
 {
-    static readonly string Scripts = $"--scripts \"{typeof(MiscTests).Assembly.Location}\" ";
-
     [Fact]
     public void AdsBridgeSpacesInterstitialsAnswersTheActivityAndStaysQuietWhenAdsAreOff()
     {
         const string store = "click WelcomePanel(Clone)/Store;click StorePanel(Clone)/Back;";
         var on = HostRun.Run(HostRun.NewData(), "wait 0.3;show;wait 1;" + store + store + "wait 1;" + store +
-            "activity onVideoShow;activity onVideoClose;activity onVideoFailed;show", Scripts + "--ggtype 3 --add test/Ads");
+            "activity onVideoShow;activity onVideoClose;activity onVideoFailed;show", "--ggtype 3 --add example/Ads");
         // Strategy 3 spaces them by 1 s: InertEnable's opening and the 1st and 3rd Store show one;
         // exitGame (at 0.1 s) and the 2nd Store fall inside the gap.
         Assert.Equal(3, Regex.Matches(on, @"\[ads\] showInsert").Count);
@@ -30,7 +24,7 @@ public class MiscTests
         Assert.InRange(timeout, on.IndexOf("> wait 1"), on.IndexOf("> click WelcomePanel"));
         Assert.Contains("Ads(Clone)/AdBadge  sprite=ad_badge", HostRun.LastScreen(on));
 
-        var off = HostRun.Run(HostRun.NewData(), "wait 0.3;show", Scripts + "--ggtype 0 --add test/Ads");
+        var off = HostRun.Run(HostRun.NewData(), "wait 0.3;show", "--ggtype 0 --add example/Ads");
         Assert.DoesNotContain("[ads] show", off);
         Assert.Contains("==ggtype == 0==", off);
         Assert.Contains("driver: complete 7", off);
@@ -45,7 +39,7 @@ public class MiscTests
         {
             data = HostRun.NewData();
             Directory.CreateDirectory(Path.Combine(data, "E:"));
-            return HostRun.Run(data, "wait 0.2;show", Scripts + $"--lang {lang} --add test/Lang");
+            return HostRun.Run(data, "wait 0.2;show", $"--lang {lang} --add example/Lang");
         }
         var zh = Run("zh", out var zhData);
         var zhScreen = HostRun.LastScreen(zh);
@@ -76,7 +70,7 @@ public class MiscTests
             "<meta-data android:name=\"Package_Name\" android:value=\"old.pkg\" />\n<meta-data android:name=\"UMENG_APPKEY\" android:value=\"oldkey\" />\n");
         File.WriteAllText(settings, "  companyName: OldCo\n  productName: Old\n  applicationIdentifier:\n    Android: old.pkg\n  scriptingBackend:\n    Android: 1\n" +
             "  bundleVersion: 0.3\n  AndroidBundleVersionCode: 7\n");
-        var output = HostRun.Run(data, "wait 0.1", Scripts + "--add test/Build");
+        var output = HostRun.Run(data, "wait 0.1", "--add example/Build");
         string m = File.ReadAllText(manifest), s = File.ReadAllText(settings);
         File.Delete(manifest);
         File.Delete(settings);
@@ -90,7 +84,7 @@ public class MiscTests
     [Fact]
     public void SmallBehavioursClickSoundHideDestroyAndStepStrip()
     {
-        var output = HostRun.Run(HostRun.NewData(), "wait 0.5;show;click Small(Clone)/Buy;wait 0.7;show;wait 1;show", Scripts + "--add test/Small");
+        var output = HostRun.Run(HostRun.NewData(), "wait 0.5;show;click Small(Clone)/Buy;click Small(Clone)/Cut;wait 0.7;show;wait 1;show", "--add example/Small");
         var s = HostRun.Screens(output);
         Assert.Contains("Small(Clone)/Loading  \"Loading\"", s[0]);
         Assert.Contains("Small(Clone)/Flash  \"Flash\"", s[0]);
@@ -98,6 +92,7 @@ public class MiscTests
         Assert.Equal(2, Regex.Matches(s[0], @"Step\(Clone\)\[\d\]/Link  sprite=step_link").Count);
         Assert.Contains("driver: yellow False,True,False", output);
         Assert.Contains("> click Small(Clone)/Buy\n[audio] one-shot click", output);
+        Assert.Contains("> click Small(Clone)/Cut\n[audio] one-shot cut_black", output);
         Assert.DoesNotContain("Flash", s[1]);
         Assert.Contains("Small(Clone)/Loading", s[1]);
         Assert.DoesNotContain("Loading\"", s[2]);
@@ -107,77 +102,12 @@ public class MiscTests
     [Fact]
     public void DevelopmentScriptsRunOnTheirObjects()
     {
-        var output = HostRun.Run(HostRun.NewData(), "wait 0.2;touch 640,1060 0.05;wait 1", Scripts + "--add test/Dev");
+        var output = HostRun.Run(HostRun.NewData(), "wait 0.2;touch 640,1060 0.05;wait 1", "--add example/Dev");
         Assert.Contains("task invoke", output);
         Assert.Contains("Setting anchored positiont to: (100.00, 100.00)", output);
         var lit = Regex.Match(output, @"driver: moved \(1\.00, 0\.00, 0\.00\) \(2\.00, 2\.00, 2\.00\) particles 500 \(0\.50, 0\.50, 0\.50\) mask (\d+) splat 100x100 0");
         Assert.True(lit.Success, output);
         Assert.InRange(int.Parse(lit.Groups[1].Value), 1, 400);
         Assert.DoesNotContain("[exception]", output);
-    }
-}
-
-public class AdsDriver : MonoBehaviour, ADCallback
-{
-    void Start() => Invoke(nameof(Go), 0.1f);
-    void Go()
-    {
-        var ad = ADManager._instance;
-        ad.setTimeOut(() => Debug.Log("driver: timeout"), 0.3f);
-        ad.reigstExitCb(() => Debug.Log("driver: exit"));
-        ad.enterVivoGameCenter(() => Debug.Log("driver: game centre"));
-        ad.showVideo(this, 7);
-        ad.exitGame();
-    }
-    public void onVideoComplete(int index) => Debug.Log("driver: complete " + index);
-    public void onVideoFailed(int index) => Debug.Log("driver: failed " + index);
-    public void onVideoClose(int index) => Debug.Log("driver: close " + index);
-    public void onVideoShow(int index) => Debug.Log("driver: show " + index);
-}
-
-public class ExportDriver : MonoBehaviour
-{
-    void Start() => Invoke(nameof(Go), 0.1f);
-    void Go()
-    {
-        FileManager.addRootText(gameObject);
-        FileManager.partText(gameObject);
-        Debug.Log("driver: title font " + transform.Find("Title").GetComponent<Text>().font?.name);
-    }
-}
-
-public class BuildDriver : MonoBehaviour
-{
-    void Start()
-    {
-        var tool = AndroidMainfestScript.getInstance();
-        tool.init_pkg_value(tool.chinese_packageName, tool.chinese_umentKey);
-        tool.init_pkg_value1(tool.chinese_productName, tool.companeName, tool.chinese_packageName);
-    }
-}
-
-public class LevelDriver : MonoBehaviour
-{
-    void Start()
-    {
-        var panel = UIManager.GetInstance.TryGetPanel<LevelPanel>("LevelPanel");
-        panel.SetData(new Sprite[3]);
-        panel.SetStep(2);
-        Debug.Log("driver: yellow " + string.Join(",", panel.levelInfoUI.transform.Cast<Transform>().Select(t => t.GetChild(0).GetComponent<Image>().color == Color.yellow)));
-    }
-}
-
-public class DevDriver : MonoBehaviour
-{
-    public Transform moved;
-    public ParticleSystem ps;
-    public RawImage mask, splat;
-    void Start() => Invoke(nameof(Go), 1);
-    void Go() => Debug.Log($"driver: moved {moved.localPosition} {moved.localScale} particles {ps.main.maxParticles} {ps.shape.scale} " +
-        $"mask {Lit(mask)} splat {splat.texture.width}x{splat.texture.height} {Lit(splat)}");
-    static int Lit(RawImage image)
-    {
-        TextureUtil.RT2Texture2D((RenderTexture)image.texture, out var tex);
-        return tex.GetPixels(0, 0, tex.width, tex.height).Count(c => c.r > 0);
     }
 }
