@@ -11,7 +11,8 @@ public class AdsDriver : MonoBehaviour, ADCallback
         ad.setTimeOut(() => Debug.Log("driver: timeout"), 0.3f);
         ad.reigstExitCb(() => Debug.Log("driver: exit"));
         ad.enterVivoGameCenter(() => Debug.Log("driver: game centre"));
-        ad.showVideo(this, 7);
+        // A video with a failure callback, then, once rewarded, one answered to the ADCallback.
+        ad.showVideo(() => { Debug.Log("driver: reward"); ad.showVideo(this, 7); }, () => Debug.Log("driver: no reward"));
         ad.exitGame();
     }
     public void onVideoComplete(int index) => Debug.Log("driver: complete " + index);

@@ -9,7 +9,7 @@ public class LevelDriver : MonoBehaviour
     void Start()
     {
         var panel = UIManager.GetInstance.TryGetPanel<LevelPanel>("LevelPanel");
-        panel.SetData(new Sprite[3]);
+        panel.SetData(SingletonMono<GameManager>.GetInstance.GlobalData.payServiceSprites.Take(3).ToArray());
         panel.SetStep(2);
         Debug.Log("driver: yellow " + string.Join(",", panel.levelInfoUI.transform.Cast<Transform>().Select(t => t.GetChild(0).GetComponent<Image>().color == Color.yellow)));
     }

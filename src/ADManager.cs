@@ -216,9 +216,10 @@ public class ADManager : MonoBehaviour
 
 
 
-        // Keys are copied first because entries are removed while looping.
+        // Keys are copied first because entries are removed, or added by a fired action, while
+        // looping.
         List<System.Action> keylist = new List<Action>(times.Keys);
-        for (int i = 0; i < times.Count; i++)
+        for (int i = 0; i < keylist.Count; i++)
         {
             Action ac = keylist[i];
             float timee = times[keylist[i]];
@@ -241,7 +242,7 @@ public class ADManager : MonoBehaviour
     public void enterVivoGameCenter(Action succcb)
     {
         evgcsuccb = succcb;
-        AndroidJavaClass jo = new AndroidJavaClass(calssl);
+        using AndroidJavaClass jo = new AndroidJavaClass(calssl);
         jo.CallStatic("enterVivoGameCenter");
     }
 
@@ -287,7 +288,7 @@ public class ADManager : MonoBehaviour
 
         print("==showInsert==");
 
-        AndroidJavaClass jo = new AndroidJavaClass(calssl);
+        using AndroidJavaClass jo = new AndroidJavaClass(calssl);
         jo.CallStatic("showInsert");
 
 
@@ -308,17 +309,18 @@ public class ADManager : MonoBehaviour
         }
 
         print("==showBanner==");
-        AndroidJavaClass jo = new AndroidJavaClass(calssl);
+        using AndroidJavaClass jo = new AndroidJavaClass(calssl);
         jo.CallStatic("showBanner");
     }
 
     /// <summary>
-    /// Index-based overload: clears the action of the other overload so onVideoComplete routes to
-    /// the ADCallback.
+    /// Index-based overload: clears the action and failure callback of the other overload so the
+    /// answers route to the ADCallback alone.
     /// </summary>
     public void showVideo(ADCallback adc, int index)
     {
         action = null;
+        falsecb = null;
         print("==showVideo==");
         ADIndex = index;
         adcallback = adc;
@@ -335,7 +337,7 @@ public class ADManager : MonoBehaviour
             onVideoComplete();
             return;
         }
-        AndroidJavaClass jo = new AndroidJavaClass(calssl);
+        using AndroidJavaClass jo = new AndroidJavaClass(calssl);
         jo.CallStatic("showVideo");
     }
 
@@ -343,7 +345,7 @@ public class ADManager : MonoBehaviour
     public void yizc()
     {
         print("==yszc==");
-        AndroidJavaClass jo = new AndroidJavaClass(calssl);
+        using AndroidJavaClass jo = new AndroidJavaClass(calssl);
         jo.CallStatic("yszc");
     }
 
@@ -351,17 +353,19 @@ public class ADManager : MonoBehaviour
     public void more()
     {
         print("==more==");
-        AndroidJavaClass jo = new AndroidJavaClass(calssl);
+        using AndroidJavaClass jo = new AndroidJavaClass(calssl);
         jo.CallStatic("more");
     }
 
     /// <summary>
-    /// Action-based overload; the action wins over any stored ADCallback in onVideoComplete.
+    /// Action-based overload: clears the ADCallback of the other overload, so an earlier request
+    /// is not answered for this video.
     /// </summary>
     public void showVideo(Action action, System.Action falsecb = null)
     {
         this.action = action;
         this.falsecb = falsecb;
+        adcallback = null;
         if (ggtype == 0)
         {
            
@@ -376,7 +380,7 @@ public class ADManager : MonoBehaviour
             return;
         }
         print("==showVideo==");
-        AndroidJavaClass jo = new AndroidJavaClass(calssl);
+        using AndroidJavaClass jo = new AndroidJavaClass(calssl);
         jo.CallStatic("showVideo");
     }
 
@@ -396,7 +400,7 @@ public class ADManager : MonoBehaviour
     public void exitGame()
     {
         showInsert();
-        AndroidJavaClass jo = new AndroidJavaClass(calssl);
+        using AndroidJavaClass jo = new AndroidJavaClass(calssl);
         jo.CallStatic("exitGame");
     }
 
@@ -429,7 +433,7 @@ public class ADManager : MonoBehaviour
 
     public void androidToast(string str)
     {
-        AndroidJavaClass jo = new AndroidJavaClass(calssl);
+        using AndroidJavaClass jo = new AndroidJavaClass(calssl);
         jo.CallStatic("androidToast", str);
     }
 

@@ -10,9 +10,9 @@ public class CouldFog : MonoBehaviour
         get { return progress; }
         set
         {
-            // Only the step that crosses from positive to below zero fills the circle and plays
-            // the pop tween; later negative values are clamped to 0 and never trigger it again.
-            if (progress > 0 && value < 0)
+            // Only the step that crosses from positive to zero or below fills the circle and plays
+            // the pop tween; later values are clamped to 0 and never trigger it again.
+            if (progress > 0 && value <= 0)
                 {
                 circle.material.SetFloat("_Fill", 1);
                 TaskUtil.WaitSecondToDo(0.3f, async () => {
@@ -25,8 +25,8 @@ public class CouldFog : MonoBehaviour
             //第一阶段(0~1)每次变小系数缩小
             else if (value > 0)
             {
-                // Uses the old progress, because the field is only assigned further down.
-                circle.material.SetFloat("_Fill", 1 - progress);
+                // Uses the new value, because the field is only assigned further down.
+                circle.material.SetFloat("_Fill", 1 - value);
             }
             //循环刷新
             progress = value;

@@ -35,8 +35,8 @@ public class Cupping : MonoBehaviour
         transform.GetChild(0).GetChild(0).DOMove(transform.position + transform.up * 0.3f, 0.2f);
         await TaskUtil.WaitSecond(0.5f);
         // The object may have been destroyed during the 0.5 s wait, for example by
-        // CuppingClear.Exit.
-        if (gameObject)
+        // CuppingClear.Exit, so the component itself is checked before its gameObject is read.
+        if (this)
         {
             gameObject.SetActive(false);
         }

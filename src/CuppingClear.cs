@@ -92,6 +92,7 @@ public class CuppingClear : SingletonMono<CuppingClear>, IClearActor
         if (Singleton<PayMgr>.GetInstance.nextServices.Contains(3))
         {
             Singleton<PayMgr>.GetInstance.nextServices.Remove(3);
+            usedTools.Clear();
         }
         Camera.main.orthographic = false;
         CinemachineBrain.SoloCamera = SingletonMono<GamePlay>.GetInstance.virtualCameras[3];
@@ -337,6 +338,9 @@ public class CuppingClear : SingletonMono<CuppingClear>, IClearActor
                                 // instruction mask.
                                 drawInstructionMat.SetColor("_Color", new Color(0, 0, 0, 0));
                                 TextureUtil.Draw(cuppingCoordinates[i], instructionMaskRT, ref drawInstructionMat);
+                                // A cleared target is no longer a target, so it counts once.
+                                cuppingPoints.RemoveAt(i);
+                                cuppingCoordinates.RemoveAt(i);
 
                                 checkResult = i;
                                 break;
@@ -349,8 +353,7 @@ public class CuppingClear : SingletonMono<CuppingClear>, IClearActor
                         if (checkResult >= 0)
                         {
                             Singleton<UIManager>.GetInstance.TryGetPanel<CuppingPanel>("CuppingPanel", UILayer.Bot).TriggerAttitude(true);
-                            // Counts down every time a pulled cup is within range of any target,
-                            // with no per-target check.
+                            // Counts down once per target: the target was removed above.
                             getCount--;
                             Debug.Log("剩余：" + getCount);
                             if (getCount <= 0)
@@ -395,9 +398,11 @@ public class CuppingClear : SingletonMono<CuppingClear>, IClearActor
         Destroy(drawCuppingMaskMat);
         Destroy(drawInstructionMat);
         Destroy(content.gameObject);
-        // Release frees GPU memory only; the RenderTexture objects are not destroyed here.
+        // Release frees GPU memory; the RenderTexture objects are destroyed too, as Init makes new ones.
         maskRT.Release();
         instructionMaskRT.Release();
+        Destroy(maskRT);
+        Destroy(instructionMaskRT);
         Singleton<UIManager>.GetInstance.PopPanel("CuppingPanel", UILayer.Bot);
     }
 }

@@ -91,6 +91,7 @@ public class CuppingPanel : BasePanel
         }
         attitudeImg.sprite = sprite;
         attitudeImg.transform.DOComplete();
+        attitudeImg.DOComplete();
         attitudeImg.color = Color.white;
         attitudeImg.transform.localScale = Vector3.zero;
         attitudeImg.transform.DOScale(Vector3.one, 0.1f).SetEase(Ease.InSine);

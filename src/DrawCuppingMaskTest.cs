@@ -44,4 +44,11 @@ public class DrawCuppingMaskTest : MonoBehaviour
             }
         }
     }
+
+    // What Start made is released with the component.
+    void OnDestroy()
+    {
+        Destroy(maskRT);
+        Destroy(cuppingMaskMat);
+    }
 }

@@ -199,11 +199,11 @@ public class FaceAcneClear : SingletonMono<FaceAcneClear>, IClearActor
         }
      
         //规定痘痘数量，不能大于地点数量
-        acneCount=Mathf.Clamp(acneCount, 0, acneItemPositions.Count);
+        int count=Mathf.Clamp(acneCount, 0, acneItemPositions.Count);
 
-       acneCount = IsGuidePause ? 1 : acneCount;
+       count = IsGuidePause ? 1 : count;
         //随机位置生成痘痘
-        for (int i = 0; i < acneCount;)
+        for (int i = 0; i < count;)
         {
             // Random retry until a free spot is hit. Each spot gets at most one pimple, and the
             // dictionary key is the spot index.
@@ -227,7 +227,7 @@ public class FaceAcneClear : SingletonMono<FaceAcneClear>, IClearActor
 
         // This count reaches 0 once every pimple has popped, which ends the round. It is then set
         // to -1 so the end runs only once.
-        remaiseCount = acneCount;
+        remaiseCount = count;
         //初始化 RT
         TextureUtil.SetColor(currentRT,new Color(0,0,0,0));
         TextureUtil.SetColor(prevRT,new Color(0,0,0,0));
@@ -455,6 +455,8 @@ public class FaceAcneClear : SingletonMono<FaceAcneClear>, IClearActor
         Destroy(drawRippleMat);
         currentRT.Release();
         prevRT.Release();
+        Destroy(currentRT);
+        Destroy(prevRT);
         acneItemDict.Clear();
         CinemachineBrain.SoloCamera = GamePlay.GetInstance.defaultCM;
         Destroy(faceGo);

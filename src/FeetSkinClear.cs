@@ -115,6 +115,7 @@ public class FeetSkinClear : SingletonMono<FeetSkinClear>, IClearActor
         if(PayMgr.GetInstance.nextServices.Contains(0))
         {
             PayMgr.GetInstance.nextServices.Remove(0);
+            usedTools.Clear();
         }
         Camera.main.orthographic = false;
         // render texture
@@ -195,11 +196,12 @@ public class FeetSkinClear : SingletonMono<FeetSkinClear>, IClearActor
 
     /// <summary>
     /// Swaps the tool model. Each tool is billed as used only the first time it is picked in this
-    /// component's life.
+    /// visit.
     /// </summary>
     public void SetTool(int index)
     {
         toolIndex = index;
+        currentToolInfo = data.tools[toolIndex];
         paintSize = data.tools[toolIndex].size;
       
         if (currentToolModel!=null)
@@ -422,6 +424,9 @@ public class FeetSkinClear : SingletonMono<FeetSkinClear>, IClearActor
          Destroy(feetGo);
          ClearStep = 0;
         _splatmap.Release();
+        Destroy(_splatmap);
+        Destroy(tex2D);
+        Destroy(paintMat);
         if (feetSkinAnalysisC!=null)
         {
             StopCoroutine(feetSkinAnalysisC);

@@ -32,6 +32,7 @@ public class LevelPanel : BasePanel
         {
             GameObject item = Instantiate(iconUI);
             item.transform.SetParent(levelInfoUI.transform, false);
+            item.transform.GetChild(0).GetComponent<Image>().sprite = sprites[i];
             if (i == sprites.Length - 1)
             {
                 // Child 1 of an icon is taken as the link to the next step, so the final icon gets

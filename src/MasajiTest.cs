@@ -41,4 +41,11 @@ public class MasajiTest : MonoBehaviour
         //清空画布颜色
         TextureUtil.SetColor(_splatmap, Color.black);
     }
+
+    // What Start made is released with the component.
+    void OnDestroy()
+    {
+        Destroy(_splatmap);
+        Destroy(drawMat);
+    }
 }

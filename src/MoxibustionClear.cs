@@ -111,6 +111,8 @@ public class MoxibustionClear : SingletonMono<MoxibustionClear>, IClearActor
             if (Singleton<PayMgr>.GetInstance.nextServices.Contains(4))
             {
                 Singleton<PayMgr>.GetInstance.nextServices.Remove(4);    
+                // A new visit bills its tools anew.
+                usedTools.Clear();
             }
             
             Camera.main.orthographic = false;
@@ -329,21 +331,18 @@ public class MoxibustionClear : SingletonMono<MoxibustionClear>, IClearActor
                 else if (touches[0].phase == TouchPhase.Ended || touches[0].phase == TouchPhase.Canceled)
                 {
                     SingletonMono<AudioManager>.GetInstance.FX.Stop();
-                    if (Physics.Raycast(Camera.main.ScreenPointToRay(touches[0].position + data.tools[toolIndex].offset),
-                            out var hit, 1000,skinLayer))
-                    {
-                        currentTool.SetActive(false);
-                        currentFx.SetActive(false);
-                    }
+                    // Hidden wherever the finger is lifted, on the skin or off it.
+                    currentTool.SetActive(false);
+                    currentFx.SetActive(false);
                 }
             }
         }
         else
         {
-            // The null-conditional operator is used because Excute may run after the tools have
-            // been destroyed.
-            currentTool?.SetActive(false);
-            currentFx?.SetActive(false);
+            // Checked as engine objects because Excute may run after the tools have been
+            // destroyed.
+            if (currentTool) currentTool.SetActive(false);
+            if (currentFx) currentFx.SetActive(false);
         }
 
         // This runs every frame, including after the treatment is over, so the mask keeps updating
@@ -378,6 +377,11 @@ public class MoxibustionClear : SingletonMono<MoxibustionClear>, IClearActor
     {
         maskRT.Release();
         pointRT.Release();
+        Destroy(maskRT);
+        Destroy(pointRT);
+        Destroy(moxibustionMat);
+        Destroy(moxibustionUpdateMat);
+        Destroy(drawPointMat);
         Destroy(currentTool);
         Destroy(currentFx);
         Destroy(content.gameObject);

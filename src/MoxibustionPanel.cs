@@ -19,6 +19,8 @@ public class MoxibustionPanel : BasePanel
     public List<Button> btns = new List<Button>();
 
     private bool isTrigger = false;
+    // Counts the reactions, so only the latest one ends its bubble.
+    private int attitudeCount = 0;
 
     public override void Hide()
     {
@@ -96,6 +98,7 @@ public class MoxibustionPanel : BasePanel
         }
 
         isTrigger = true;
+        int count = ++attitudeCount;
         attitudeImg.gameObject.SetActive(true);
         Sprite sprite;
         if (isPositive)
@@ -112,15 +115,18 @@ public class MoxibustionPanel : BasePanel
         }
 
         attitudeImg.sprite = sprite;
-        // DOComplete ends any running scale tween so the new pop starts from zero instead of
-        // mixing with the old one.
+        // DOComplete ends any running scale and fade tween so the new pop starts from zero instead
+        // of mixing with the old one.
         attitudeImg.transform.DOComplete();
+        attitudeImg.DOComplete();
         attitudeImg.color = Color.white;
         attitudeImg.transform.localScale = Vector3.zero;
         attitudeImg.transform.DOScale(Vector3.one, 0.1f).SetEase(Ease.OutElastic);
         // The bubble stays for two seconds; the image may be destroyed with the panel by then,
         // hence the check.
         await TaskUtil.WaitSecond(2f);
+        // A newer reaction has replaced this one and ends the bubble itself.
+        if (count != attitudeCount) return;
         if (attitudeImg)
         {
             attitudeImg.transform.DOScale(Vector3.one * 0.5f, 0.2f);

@@ -56,8 +56,9 @@ public class NotificationPanel : BasePanel
                 //奖励金币
                 GameDataManager.GetInstance.data.Coins += 1000;
                 GameDataManager.GetInstance.SaveData();
+                // Refreshed after the reward, and only where the store is open.
+                UIManager.GetInstance.GetPanel("StorePanel", UILayer.Bot)?.Refrash();
             });
-            UIManager.GetInstance.GetPanel("StorePanel", UILayer.Bot).Refrash();
            
         });
 

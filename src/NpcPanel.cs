@@ -72,9 +72,9 @@ public class NpcPanel : BasePanel
 						Singleton<GameDataManager>.GetInstance.SaveData();
 						cloths[index].transform.GetChild(1).gameObject.SetActive(false);
 						PlayerPrefs.SetInt("cloths"+index.ToString(), 1);
+						// Now unlocked, the click applies the name, avatar, NPC and highlight.
+						cloths[index].onClick.Invoke();
 					},null);
-					// After the ad reward, the outfit is unlocked and set as current, but this tap
-					// does not update the name, avatar or highlight.
 					return;
 				}
 

@@ -126,7 +126,7 @@ public class PayPanel : BasePanel
                 ADManager._instance.showVideo(() =>
                 {
                     print("这里写获得奖励的方法");
-                    Singleton<GameDataManager>.GetInstance.data.Coins += Singleton<PayMgr>.GetInstance.totalCoins;
+                    Singleton<GameDataManager>.GetInstance.data.Coins += Singleton<PayMgr>.GetInstance.totalCoins * 2;
                     Singleton<GameDataManager>.GetInstance.SaveData();
                     SingletonMono<GamePlay>.GetInstance.GamePlayFSM.Translate(GamePlayFSM.GameState.Idle);
                 }, null);

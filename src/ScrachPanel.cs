@@ -105,6 +105,7 @@ public class ScrachPanel : BasePanel
         int index = UnityEngine.Random.Range(0, SingletonMono<GameManager>.GetInstance.GlobalData.positiveAttitudes.Length);
         attitudeImg.sprite = SingletonMono<GameManager>.GetInstance.GlobalData.positiveAttitudes[index];
         attitudeImg.transform.DOComplete();
+        attitudeImg.DOComplete();
         // Fades in rather than setting the colour, since the previous reaction left alpha at zero.
         attitudeImg.DOFade(1, 0.1f);
         attitudeImg.transform.localScale = Vector3.zero;

@@ -85,6 +85,7 @@ public class ScratchClear : SingletonMono<ScratchClear>,IClearActor
         if (Singleton<PayMgr>.GetInstance.nextServices.Contains(2))
         {
             Singleton<PayMgr>.GetInstance.nextServices.Remove(2);    
+            usedTools.Clear();
         }
         
         Camera.main.orthographic = false;
@@ -269,6 +270,9 @@ public class ScratchClear : SingletonMono<ScratchClear>,IClearActor
         rt.Release();
         currentRT.Release();
         prevRT.Release();
+        Destroy(rt);
+        Destroy(currentRT);
+        Destroy(prevRT);
         Destroy(paitMat);
         Destroy(drawLineMat);
         Destroy(drawRippleMat);

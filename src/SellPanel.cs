@@ -35,7 +35,8 @@ public class SellPanel : BasePanel
 			//更新
 			RectTransform content = null;
 
-			// Type 1 has no case, so content stays null and the lines below would throw for it.
+			// Type 1 has no case: the acne panel has no tool list, so content stays null and
+			// there is nothing to refresh.
 			switch (currentType)
 			{
 				case 0:
@@ -54,6 +55,7 @@ public class SellPanel : BasePanel
 
 			// Refreshes the tool list and then, when the unlocked slot has a button, clicks it so
 			// the new tool is selected right away.
+			if (content == null) return;
 			EventUtil.UpdateTools(content, currentType);
 
 			if(content.GetChild(targetIndex).GetComponent<Button>())

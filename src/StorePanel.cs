@@ -78,6 +78,8 @@ public class StorePanel : BasePanel
 		if(Singleton<GameDataManager>.GetInstance.data.Coins >= good.cost)
 		{
 			Singleton<GameDataManager>.GetInstance.data.Coins -= good.cost;
+			// Bought once: a second click before the item slides away buys nothing.
+			buyBtns[index].interactable = false;
 
 			// Coins and the unlock are saved together before any animation, so the purchase holds
 			// even if the panel closes mid-animation.
@@ -85,6 +87,8 @@ public class StorePanel : BasePanel
 			Singleton<GameDataManager>.GetInstance.SaveData();
 
 			await TaskUtil.WaitSecond(.1f);
+			// Back during the wait hides the panel and clears buyBtns; the purchase is saved already.
+			if (!this) return;
 
 			//如果成功获得道具 则进行购买之后的动画
 			//获得目标按钮
@@ -119,6 +123,7 @@ public class StorePanel : BasePanel
 
 			//等待0.3秒
 			await TaskUtil.WaitSecond(.3f);
+			if (!this) return;
 
 			buyBtns[index].transform.parent.gameObject.SetActive(false);
 

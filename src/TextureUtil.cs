@@ -33,6 +33,7 @@ public static class TextureUtil
         Graphics.Blit(rt, tempRT);
         Graphics.Blit(tempRT, rt, mat);
         RenderTexture.ReleaseTemporary(tempRT);
+        Object.Destroy(mat);
     }
     public static void Draw(Vector4 coordinate, RenderTexture _splatmap, ref Material drawMat)
     {
@@ -62,6 +63,7 @@ public static class TextureUtil
         }
         RT2Texture2D(rt, out Texture2D rtTexture2d);
         var sourceColors = rtTexture2d.GetPixels(0, 0, rtTexture2d.width, rtTexture2d.height);
+        Object.Destroy(rtTexture2d);
         // Scales the count of non-transparent pixels in the texture into RT resolution. With a
         // 512x512 texture and a 256x256 RT, rate is 4, so 4000 opaque pixels expect 1000 RT
         // pixels.
@@ -111,8 +113,12 @@ public static class TextureUtil
         Texture2D texture2D = new Texture2D(texture.width, texture.height, TextureFormat.RGBA32, false);
         RenderTexture renderTexture = RenderTexture.GetTemporary(texture.width, texture.height, 32);
         Graphics.Blit(texture, renderTexture);
-        // The out parameter replaces the texture2D created above with a new RFloat texture.
-        RT2Texture2D(renderTexture, out texture2D);
+        // Read into the RGBA32 texture2D created above, so every channel is kept.
+        RenderTexture temp = RenderTexture.active;
+        RenderTexture.active = renderTexture;
+        texture2D.ReadPixels(new Rect(0, 0, texture.width, texture.height), 0, 0);
+        texture2D.Apply();
+        RenderTexture.active = temp;
         RenderTexture.ReleaseTemporary(renderTexture);
         return texture2D;
     }

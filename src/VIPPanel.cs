@@ -84,6 +84,8 @@ public class VIPPanel : BasePanel
 
                         // The collapse waits one second for the fly-out and its destroy to finish.
                         await TaskUtil.WaitSecond(1);
+                        // Leaving the panel during the wait destroys the copy with it.
+                        if (!go) return;
 
 
                         (go.transform as RectTransform).DOSizeDelta(Vector2.zero, 0.5f);

@@ -51,7 +51,7 @@ public class MenuTests
     {
         var data = HostRun.NewData();
         var output = HostRun.Run(data, "wait 1.5;click WelcomePanel(Clone)/Store;wait 0.3;show;" +
-            "click Content/Good(Clone)[1]/Buy;wait 0.8;show;click Content/Good(Clone)[3]/Buy;show;click Msg/OK;" +
+            "click Content/Good(Clone)[1]/Buy;click Content/Good(Clone)[1]/Buy;wait 0.8;show;click Content/Good(Clone)[3]/Buy;show;click Msg/OK;" +
             "click StorePanel(Clone)/GetCoins;click Msg/Video;wait 0.3;click Msg/OK;click StorePanel(Clone)/Back;wait 0.3;show");
         var s = HostRun.Screens(output);
         Assert.Contains("Good(Clone)[1]/Icon/Name  \"磨脚石\"", s[0]);
@@ -117,10 +117,10 @@ public class MenuTests
         Assert.DoesNotContain("NotificationPanel", s[1]);
         Assert.Contains("NotificationPanel(Clone)/Msg/Text  \"Erro\"", s[2]);
         Assert.Single(Regex.Matches(output, "driver: pending action"));
-        // The video button refreshes a StorePanel that is not open here: the game's exception is
-        // logged, the reward still comes and the game goes on.
+        // The video button's reward comes outside the shop too, with no StorePanel to refresh.
         Assert.Equal(4, s.Length);
         Assert.Contains("\"Coins\":2000", HostRun.Save(data));
+        Assert.DoesNotContain("[exception]", output);
     }
 
     [Fact]

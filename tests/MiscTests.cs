@@ -11,12 +11,16 @@ public class MiscTests
     {
         const string store = "click WelcomePanel(Clone)/Store;click StorePanel(Clone)/Back;";
         var on = HostRun.Run(HostRun.NewData(), "wait 0.3;show;wait 1;" + store + store + "wait 1;" + store +
-            "activity onVideoShow;activity onVideoClose;activity onVideoFailed;show", "--ggtype 3 --add example/Ads");
+            "activity onVideoShow;activity onVideoClose;activity onVideoFailed;show;" +
+            "click WelcomePanel(Clone)/Store;click StorePanel(Clone)/GetCoins;click Msg/Video;activity onVideoClose", "--ggtype 3 --add example/Ads");
         // Strategy 3 spaces them by 1 s: InertEnable's opening and the 1st and 3rd Store show one;
-        // exitGame (at 0.1 s) and the 2nd Store fall inside the gap.
+        // exitGame (at 0.1 s) and the 2nd and 4th Store fall inside the gap.
         Assert.Equal(3, Regex.Matches(on, @"\[ads\] showInsert").Count);
-        Assert.Equal(2, Regex.Matches(on, "==插屏间隔未到==").Count);
-        foreach (var line in new[] { "[ads] showBanner", "[ads] showVideo", "driver: complete 7", "[ads] androidToast 成功获得奖励",
+        Assert.Equal(3, Regex.Matches(on, "==插屏间隔未到==").Count);
+        // Each answer goes to the latest request only: the shop's video, closed, tells the driver nothing.
+        Assert.DoesNotContain("driver: no reward", on);
+        Assert.Single(Regex.Matches(on, "driver: close 7"));
+        foreach (var line in new[] { "[ads] showBanner", "[ads] showVideo", "driver: reward", "driver: complete 7", "[ads] androidToast 成功获得奖励",
             "[ads] enterVivoGameCenter", "driver: game centre", "[ads] exitGame", "driver: exit",
             "driver: show 7", "[ads] androidToast 观看完整视频可获得奖励", "driver: close 7", "driver: failed 7", "[ads] androidToast 暂时无广告" })
             Assert.Contains(line, on);
@@ -88,7 +92,8 @@ public class MiscTests
         var s = HostRun.Screens(output);
         Assert.Contains("Small(Clone)/Loading  \"Loading\"", s[0]);
         Assert.Contains("Small(Clone)/Flash  \"Flash\"", s[0]);
-        Assert.Equal(3, Regex.Matches(s[0], @"LevelPanel\(Clone\)/Steps/Step\(Clone\)\[\d\]/Icon  sprite=step_icon").Count);
+        Assert.Contains("LevelPanel(Clone)/Steps/Step(Clone)[0]/Icon  sprite=pay_feet\n", s[0]);
+        Assert.Contains("LevelPanel(Clone)/Steps/Step(Clone)[2]/Icon  sprite=pay_scratch\n", s[0]);
         Assert.Equal(2, Regex.Matches(s[0], @"Step\(Clone\)\[\d\]/Link  sprite=step_link").Count);
         Assert.Contains("driver: yellow False,True,False", output);
         Assert.Contains("> click Small(Clone)/Buy\n[audio] one-shot click", output);

@@ -67,7 +67,8 @@ public class PayTests
         Assert.Contains("[ads] showVideo", output);
         Assert.Contains("ServiceSelectPanel(Clone)/Content/Pay", s[4]);
         var coins = double.Parse(Regex.Match(HostRun.Save(data), @"""Coins"":([\d.]+)").Groups[1].Value, CultureInfo.InvariantCulture);
-        Assert.InRange(coins - 1000 - fee - fee2, 0, 2);
+        // Double pays the second bill twice.
+        Assert.InRange(coins - 1000 - fee - 2 * fee2, 0, 3);
         Assert.DoesNotContain("[exception]", output);
     }
 }

@@ -56,7 +56,8 @@ public class TreatmentTests
     {
         var output = HostRun.Run(HostRun.NewData(), Menu + "click Content/Acne;wait 1.5;show;down FaceGuide/Pointer;wait 0.7;show;" +
             "touch @Acne(Clone) 0.1;touch @Acne(Clone)+-60,0 @Acne(Clone)+60,0 2.3;show;" +
-            "click WinFX(Clone);wait 2;click WinFX(Clone);show;click RecommendPanel(Clone)/Bg/No;wait 0.2;show");
+            "click WinFX(Clone);wait 2;click WinFX(Clone);show;click RecommendPanel(Clone)/Bg/No;wait 0.2;show;" +
+            "click PayPanel(Clone)/Single;wait 1.5;click Content/Acne;wait 1.5;click Acne(Clone)");
         var screens = HostRun.Screens(output);
         // The first play places one pimple and points the guide at it.
         Assert.Contains("FaceGuide/Text  \"点击一个痘痘可拉近视角\"", screens[0]);
@@ -71,6 +72,8 @@ public class TreatmentTests
         Assert.Contains("host: nothing to click at WinFX(Clone)", Step(output, "click WinFX(Clone)", last: true));
         Assert.Contains("RecommendPanel(Clone)/Bg/No", screens[3]);
         AssertBilledOnce(screens[4], "pay_acne");
+        // Later rounds place the scene's count of pimples again.
+        Assert.Contains("host: more than one object at Acne(Clone)", Step(output, "click Acne(Clone)"));
         Assert.DoesNotContain("[exception]", output);
     }
 

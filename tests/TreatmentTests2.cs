@@ -44,17 +44,19 @@ public class TreatmentTests2
         string[] points = { "332,1293", "748,1293", "332,877", "748,877", "540,543" };
         var output = HostRun.Run(HostRun.NewData(), Enter("Cupping") +
             "touch 540,1000 0.2;show;touch 640,1000 0.2;wait 1.9;" + string.Join(";", points.Select(p => $"touch {p} 0.2")) +
-            ";show;" + string.Join(";", points.Select(p => $"touch {p} 0.1")) + ";" + Finish);
+            ";show;" + string.Join(";", points.Select(p => $"touch {p} 0;touch {p} 0")) + ";" + Finish);
         // A cup off the points is a miss; one 100 px from it is too close and is discarded.
         Assert.Contains("Attitude  sprite=att_bad_", Screen(output, 1));
         Assert.Matches(@"> touch 640,1000 0.2\ndistance:", output);
         Assert.Equal(6, Regex.Matches(output, "one-shot cup_push").Count);
         // Three of the five points are marked: pulling those erases their mark and counts down.
-        var firstPull = output.Substring(output.IndexOf("> touch 332,1293 0.1"));
+        var firstPull = output.Substring(output.IndexOf("> touch 332,1293 0\n"));
         firstPull = firstPull.Substring(0, firstPull.IndexOf("> touch", 2));
         bool hit = firstPull.Contains("Draw zero");
         Assert.Contains(hit ? "Attitude  sprite=att_good_" : "Attitude  sprite=att_bad_", Screen(output, 2));
         Assert.Equal(3, Regex.Matches(output, "Draw zero").Count);
+        // A double tap pulls the cup twice, but its target counts once: the three are three points.
+        Assert.Equal(3, points.Count(p => output.Split($"> touch {p} 0\n").Skip(1).Any(s => ("\n" + s).Split("\n> ")[0].Contains("Draw zero"))));
         Assert.Matches(@"剩余：2(.|\n)*剩余：1(.|\n)*剩余：0(.|\n)*拔罐完毕", output);
         AssertFinished(output, "cupping");
     }
@@ -62,12 +64,14 @@ public class TreatmentTests2
     [Fact]
     public void HoldingTheToolOnEachColdSpotClearsItThenTheServiceIsBilled()
     {
-        var output = HostRun.Run(HostRun.NewData(), Enter("Moxibustion") +
+        var output = HostRun.Run(HostRun.NewData(), Enter("Moxibustion") + "swipe @A4/Back @A4/Back+0,-900 0.5;click MoxaStick(Clone);" +
             string.Join(";", Enumerable.Range(0, 5).Select(i => $"touch @ColdPoints(Clone)/P{i} 2.3")) + ";" + Finish);
         // Three of the five spots show; the other two are hidden and cannot be touched.
         Assert.Equal(2, Regex.Matches(output, @"host: no active object at ColdPoints\(Clone\)/P\d").Count);
         // The treatment still runs on the third spot: the count reaches zero only when it clears.
-        Assert.Equal(3, Regex.Matches(output, @"play moxa_burn \(loop\)").Count);
+        Assert.Equal(3, Regex.Matches(output.Substring(output.IndexOf("> touch")), @"play moxa_burn \(loop\)").Count);
+        // A finger lifted off the skin hides the tool too.
+        Assert.Contains("host: no active object at MoxaStick(Clone)", output);
         Assert.Contains("Attitude  sprite=att_good_", Screen(output, 1));
         AssertFinished(output, "moxibustion");
     }
