@@ -160,7 +160,7 @@ public class CuppingClear : SingletonMono<CuppingClear>, IClearActor
             RaycastHit hit;
             // Targets that miss the skin layer get no UV. That leaves cuppingCoordinates shorter
             // than cuppingPoints and shifts the indices used when a target is cleared.
-            if (Physics.Raycast(point, Vector3.down, out hit, 1000,(int)skinLayer))
+            if (Physics.Raycast(point, Vector3.down, out hit, 1000,skinLayer))
             {
                 Vector4 uv = new Vector4(hit.textureCoord.x, hit.textureCoord.y);
                 drawInstructionMat.SetColor("_Color", Color.red);

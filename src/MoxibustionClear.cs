@@ -116,7 +116,7 @@ public class MoxibustionClear : SingletonMono<MoxibustionClear>, IClearActor
             }
             
             Camera.main.orthographic = false;
-            CinemachineBrain.SoloCamera = (ICinemachineCamera)SingletonMono<GamePlay>.GetInstance.virtualCameras[4];
+            CinemachineBrain.SoloCamera = SingletonMono<GamePlay>.GetInstance.virtualCameras[4];
             maskRT = new RenderTexture(512, 512, 0, RenderTextureFormat.ARGBHalf);
             maskRT.Create();
             TextureUtil.SetColor(maskRT,Color.black);

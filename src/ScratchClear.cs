@@ -106,7 +106,7 @@ public class ScratchClear : SingletonMono<ScratchClear>,IClearActor
         backQuad = backGo.transform.GetChild(0).GetComponent<MeshRenderer>();
         backQuad.material.SetTexture("_Mask",rt);
         backQuad.material.SetTexture("_RippleMask",currentRT);
-        CinemachineBrain.SoloCamera = (ICinemachineCamera)SingletonMono<GamePlay>.GetInstance.virtualCameras[2];
+        CinemachineBrain.SoloCamera = SingletonMono<GamePlay>.GetInstance.virtualCameras[2];
         
         Singleton<UIManager>.GetInstance.TryGetPanel<ScrachPanel>("ScrachPanel",UILayer.Bot);
         SetTool(0);
