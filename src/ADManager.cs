@@ -222,7 +222,6 @@ public class ADManager : MonoBehaviour
         for (int i = 0; i < keylist.Count; i++)
         {
             Action ac = keylist[i];
-            float timee = times[keylist[i]];
 
             times[ac] -= Time.unscaledDeltaTime;
 

@@ -323,7 +323,6 @@ public class FaceAcneClear : SingletonMono<FaceAcneClear>, IClearActor
                                     v1.y = 0;
                                     Vector3 v2 = currentAcne.acneContent.up;
                                     v2.y = 0;
-                                   float angle = Vector3.Angle(v2, v1);
         
                                    currentAcne.acneContent.rotation=Quaternion.Lerp(currentAcne.acneContent.rotation
                                             ,Quaternion.FromToRotation(v2,v1)*currentAcne.acneContent.rotation,0.6f);

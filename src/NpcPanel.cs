@@ -29,7 +29,6 @@ public class NpcPanel : BasePanel
 
 	private void Start()
 	{
-		var a = PlayerPrefs.GetInt("cloths");
 		tip.SetActive(false);
 		
 

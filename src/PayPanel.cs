@@ -39,7 +39,6 @@ public class PayPanel : BasePanel
         toolsItem = SingletonMono<GameManager>.GetInstance.GlobalData.toolItem;
         coinPrefab = SingletonMono<GameManager>.GetInstance.GlobalData.payCoin;
         int VIPLevel = Singleton<GameDataManager>.GetInstance.data.VipLevel;
-        var inter = SingletonMono<GameManager>.GetInstance.VIPRoomData;
         EventUtil.AddVIpIconUpdate(vipIcon);
         EventUtil.AddVIPSpUpdate(vipSp);
       
