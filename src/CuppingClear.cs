@@ -89,9 +89,9 @@ public class CuppingClear : SingletonMono<CuppingClear>, IClearActor
         SingletonMono<AudioManager>.GetInstance.StopBGM();
         IsOver = false;
         // Service 3 is this mini-game; it is removed from the pending list on entry.
-        if (Singleton<PayMgr>.GetInstance.nextServices.Contains(3))
+        if (Singleton<PayMgr>.GetInstance.nextServices.Contains((int)Act.Cupping))
         {
-            Singleton<PayMgr>.GetInstance.nextServices.Remove(3);
+            Singleton<PayMgr>.GetInstance.nextServices.Remove((int)Act.Cupping);
             usedTools.Clear();
         }
         Camera.main.orthographic = false;
@@ -184,12 +184,12 @@ public class CuppingClear : SingletonMono<CuppingClear>, IClearActor
         // SetTool runs after the panel opens, so tool 0 is always recorded as used.
         SetTool(0);
         //如果有需求解锁则打开
-        foreach (int index in Singleton<GameDataManager>.GetInstance.data.gameToolUnlock[3])
+        foreach (int index in Singleton<GameDataManager>.GetInstance.data.gameToolUnlock[(int)Act.Cupping])
         {
             //０是解锁的具体道具代号
             if (index == 0)
             {
-                Singleton<UIManager>.GetInstance.TryGetPanel<SellPanel>("SellPanel", UILayer.Mid).SetInfo(3);
+                Singleton<UIManager>.GetInstance.TryGetPanel<SellPanel>("SellPanel", UILayer.Mid).SetInfo((int)Act.Cupping);
                 break;
             }
         }

@@ -37,7 +37,7 @@ public class CuppingPanel : BasePanel
             btns.Add(btn);
             go.transform.GetChild(0).GetComponent<Image>().sprite = SingletonMono<CuppingClear>.GetInstance.data.tools[i].sprite;
             // Index 3 selects the cupping entry in gameToolUnlock.
-            var isUnLock = Singleton<GameDataManager>.GetInstance.data.gameToolUnlock[3][i] == 0;
+            var isUnLock = Singleton<GameDataManager>.GetInstance.data.gameToolUnlock[(int)Act.Cupping][i] == 0;
             btn.interactable = !isUnLock;
             btn.transform.GetChild(0).GetComponent<Image>().SetGray(isUnLock);
             int index = i;

@@ -152,9 +152,9 @@ public class FaceAcneClear : SingletonMono<FaceAcneClear>, IClearActor
         SingletonMono<AudioManager>.GetInstance.StopBGM();
         IsOver = false;
         // Taking this service off the pending list marks it as started.
-        if(PayMgr.GetInstance.nextServices.Contains(1))
+        if(PayMgr.GetInstance.nextServices.Contains((int)Act.Acne))
         {
-            PayMgr.GetInstance.nextServices.Remove(1);
+            PayMgr.GetInstance.nextServices.Remove((int)Act.Acne);
         }
         Camera.main.orthographic = false;
         // This assignment runs before faceCamera and acneCamera are fetched. A round that starts

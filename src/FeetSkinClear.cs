@@ -112,9 +112,9 @@ public class FeetSkinClear : SingletonMono<FeetSkinClear>, IClearActor
         // The backing field is set directly, so resetting at the start of a round never bills.
         isOver = false;
 
-        if(PayMgr.GetInstance.nextServices.Contains(0))
+        if(PayMgr.GetInstance.nextServices.Contains((int)Act.FeetSkin))
         {
-            PayMgr.GetInstance.nextServices.Remove(0);
+            PayMgr.GetInstance.nextServices.Remove((int)Act.FeetSkin);
             usedTools.Clear();
         }
         Camera.main.orthographic = false;
@@ -179,11 +179,11 @@ public class FeetSkinClear : SingletonMono<FeetSkinClear>, IClearActor
             IsGuidePause = false;
             feetSkinAnalysisC=StartCoroutine(FeetSkinAnalysis());
             vibrateC = StartCoroutine(VibrateAsync());
-            foreach (int t in Singleton<GameDataManager>.GetInstance.data.gameToolUnlock[0])
+            foreach (int t in Singleton<GameDataManager>.GetInstance.data.gameToolUnlock[(int)Act.FeetSkin])
             {
                 if (t==0)
                 {
-                    UIManager.GetInstance.TryGetPanel<SellPanel>("SellPanel",UILayer.Mid).SetInfo(0);
+                    UIManager.GetInstance.TryGetPanel<SellPanel>("SellPanel",UILayer.Mid).SetInfo((int)Act.FeetSkin);
                     break;
                 }
             }

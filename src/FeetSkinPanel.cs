@@ -36,7 +36,7 @@ public class FeetSkinPanel : BasePanel
             btns.Add(btn);
             go.transform.GetChild(0).GetComponent<Image>().sprite = SingletonMono<FeetSkinClear>.GetInstance.data.tools[i].sprite;
             // Index 0 selects the foot entry in gameToolUnlock.
-            var isUnLock = Singleton<GameDataManager>.GetInstance.data.gameToolUnlock[0][i] == 0;
+            var isUnLock = Singleton<GameDataManager>.GetInstance.data.gameToolUnlock[(int)Act.FeetSkin][i] == 0;
             btn.interactable = !isUnLock;
             btn.transform.GetChild(0).GetComponent<Image>().SetGray(isUnLock);
             int index = i;

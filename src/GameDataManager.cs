@@ -156,18 +156,18 @@ public class GameData
         npcCloths[0] = 1;
         gameToolUnlock = new int[5][];
 
-        gameToolUnlock[0] = new int[5];
+        gameToolUnlock[(int)Act.FeetSkin] = new int[5];
         // Group 1 holds no tools.
-        gameToolUnlock[1] = new int[] { };
-        gameToolUnlock[2] = new int[4];
-        gameToolUnlock[3] = new int[4];
-        gameToolUnlock[4] = new int[4];
+        gameToolUnlock[(int)Act.Acne] = new int[] { };
+        gameToolUnlock[(int)Act.Scrach] = new int[4];
+        gameToolUnlock[(int)Act.Cupping] = new int[4];
+        gameToolUnlock[(int)Act.Moxibustion] = new int[4];
 
         // The first tool of each non-empty group starts unlocked.
-        gameToolUnlock[0][0] = 1;
-        gameToolUnlock[2][0] = 1;
-        gameToolUnlock[3][0] = 1;
-        gameToolUnlock[4][0] = 1;
+        gameToolUnlock[(int)Act.FeetSkin][0] = 1;
+        gameToolUnlock[(int)Act.Scrach][0] = 1;
+        gameToolUnlock[(int)Act.Cupping][0] = 1;
+        gameToolUnlock[(int)Act.Moxibustion][0] = 1;
 
         vipRoomItems = new int[6];
     }

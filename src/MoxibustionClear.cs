@@ -108,9 +108,9 @@ public class MoxibustionClear : SingletonMono<MoxibustionClear>, IClearActor
             // This is set before the service is removed from nextServices, so a replayed session
             // starts unfinished and does not add a second fee.
             IsOver = false;
-            if (Singleton<PayMgr>.GetInstance.nextServices.Contains(4))
+            if (Singleton<PayMgr>.GetInstance.nextServices.Contains((int)Act.Moxibustion))
             {
-                Singleton<PayMgr>.GetInstance.nextServices.Remove(4);    
+                Singleton<PayMgr>.GetInstance.nextServices.Remove((int)Act.Moxibustion);    
                 // A new visit bills its tools anew.
                 usedTools.Clear();
             }

@@ -49,7 +49,7 @@ public class MoxibustionPanel : BasePanel
                 SingletonMono<MoxibustionClear>.GetInstance.data.tools[i].sprite;
             // A zero flag means locked; the unlock row must have at least as many entries as there
             // are tools.
-            bool isLock = Singleton<GameDataManager>.GetInstance.data.gameToolUnlock[4][i] == 0;
+            bool isLock = Singleton<GameDataManager>.GetInstance.data.gameToolUnlock[(int)Act.Moxibustion][i] == 0;
 
             btn.interactable = !isLock;
             TextureUtil.SetGray(btn.transform.GetChild(0).GetComponent<Image>(), isLock);

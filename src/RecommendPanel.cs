@@ -43,19 +43,19 @@ public class RecommendPanel : BasePanel
 				// Any number outside 0 to 4 falls through to the FeetSkin default set above.
 				switch (nextService)
 				{
-					case 0:
+					case (int)Act.FeetSkin:
 						state = GamePlayFSM.GameState.FeetSkin;
 						break;
-					case 1:
+					case (int)Act.Acne:
 						state = GamePlayFSM.GameState.Acne;
 						break;
-					case 2:
+					case (int)Act.Scrach:
 						state = GamePlayFSM.GameState.Scratch;
 						break;
-					case 3:
+					case (int)Act.Cupping:
 						state = GamePlayFSM.GameState.Cupping;
 						break;
-					case 4:
+					case (int)Act.Moxibustion:
 						state = GamePlayFSM.GameState.Moxibustion;
 						break;
 					default:

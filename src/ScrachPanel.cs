@@ -49,7 +49,7 @@ public class ScrachPanel : BasePanel
             item.transform.GetChild(0).GetComponent<Image>().sprite =
                 SingletonMono<ScratchClear>.GetInstance.data.tools[i].sprite;
             // Zero means locked; the row needs an entry for every tool.
-            bool isLock = Singleton<GameDataManager>.GetInstance.data.gameToolUnlock[2][i] == 0;
+            bool isLock = Singleton<GameDataManager>.GetInstance.data.gameToolUnlock[(int)Act.Scrach][i] == 0;
 
             btn.interactable = !isLock;
             TextureUtil.SetGray(btn.transform.GetChild(0).GetComponent<Image>(), isLock);

@@ -82,9 +82,9 @@ public class ScratchClear : SingletonMono<ScratchClear>,IClearActor
     {
         SingletonMono<AudioManager>.GetInstance.StopBGM();
         IsOver = false;
-        if (Singleton<PayMgr>.GetInstance.nextServices.Contains(2))
+        if (Singleton<PayMgr>.GetInstance.nextServices.Contains((int)Act.Scrach))
         {
-            Singleton<PayMgr>.GetInstance.nextServices.Remove(2);    
+            Singleton<PayMgr>.GetInstance.nextServices.Remove((int)Act.Scrach);    
             usedTools.Clear();
         }
         

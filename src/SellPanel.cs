@@ -39,16 +39,16 @@ public class SellPanel : BasePanel
 			// there is nothing to refresh.
 			switch (currentType)
 			{
-				case 0:
+				case (int)Act.FeetSkin:
 					content = Singleton<UIManager>.GetInstance.TryGetPanel<FeetSkinPanel>("FeetSkinPanel").content;
 					break;
-				case 2:
+				case (int)Act.Scrach:
 					content = Singleton<UIManager>.GetInstance.TryGetPanel<ScrachPanel>("ScrachPanel").content;
 					break;
-				case 3:
+				case (int)Act.Cupping:
 					content = Singleton<UIManager>.GetInstance.TryGetPanel<CuppingPanel>("CuppingPanel").content;
 					break;
-				case 4:
+				case (int)Act.Moxibustion:
 					content = Singleton<UIManager>.GetInstance.TryGetPanel<MoxibustionPanel>("MoxibustionPanel").content;
 					break;
 			}
@@ -77,19 +77,19 @@ public class SellPanel : BasePanel
 
 		switch(type)
 		{
-			case 0:
+			case (int)Act.FeetSkin:
 				SetFeet();
 				break;
-			case 1:
+			case (int)Act.Acne:
 				SetAcne();
 				break;
-			case 2:
+			case (int)Act.Scrach:
 				SetScrach();
 				break;
-			case 3:
+			case (int)Act.Cupping:
 				SetCupping();
 				break;
-			case 4:
+			case (int)Act.Moxibustion:
 				SetMoxibustion();
 				break;
 		}
@@ -98,7 +98,7 @@ public class SellPanel : BasePanel
 	private void SetFeet()
 	{
 		// Works on a clone so flipping the flags never touches saved data.
-		var gameToolUnLock = Singleton<GameDataManager>.GetInstance.data.gameToolUnlock[0].Clone() as int[];
+		var gameToolUnLock = Singleton<GameDataManager>.GetInstance.data.gameToolUnlock[(int)Act.FeetSkin].Clone() as int[];
 		var temp = new int[gameToolUnLock.Length];
 
 		for (int i = 0;i < gameToolUnLock.Length;i++)
@@ -130,7 +130,7 @@ public class SellPanel : BasePanel
 
 	private void SetScrach()
 	{
-		var gameToolUnLock = Singleton<GameDataManager>.GetInstance.data.gameToolUnlock[2].Clone() as int[];
+		var gameToolUnLock = Singleton<GameDataManager>.GetInstance.data.gameToolUnlock[(int)Act.Scrach].Clone() as int[];
 		var temp = new int[gameToolUnLock.Length];
 
 		for (int i = 0; i < gameToolUnLock.Length; i++)
@@ -149,7 +149,7 @@ public class SellPanel : BasePanel
 
 	private void SetCupping()
 	{
-		var gameToolUnLock = Singleton<GameDataManager>.GetInstance.data.gameToolUnlock[3].Clone() as int[];
+		var gameToolUnLock = Singleton<GameDataManager>.GetInstance.data.gameToolUnlock[(int)Act.Cupping].Clone() as int[];
 		var temp = new int[gameToolUnLock.Length];
 
 		for (int i = 0; i < gameToolUnLock.Length; i++)
@@ -169,7 +169,7 @@ public class SellPanel : BasePanel
 
 	private void SetMoxibustion()
 	{
-		var gameToolUnLock = Singleton<GameDataManager>.GetInstance.data.gameToolUnlock[4].Clone() as int[];
+		var gameToolUnLock = Singleton<GameDataManager>.GetInstance.data.gameToolUnlock[(int)Act.Moxibustion].Clone() as int[];
 		var temp = new int[gameToolUnLock.Length];
 
 		for (int i = 0; i < gameToolUnLock.Length; i++)
