@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>Jobs 10 (recommendation) and 11 (payment), after a back scraping played to the end.</summary>
+/// <summary>The recommendation and the payment, after a back scraping played to the end.</summary>
 public class PayTests
 {
     const string Menu = "wait 1.5;click WelcomePanel(Clone)/Start;wait 1.5;click MissionPanel(Clone)/Confirm;wait 1;";

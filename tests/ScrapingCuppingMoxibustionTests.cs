@@ -2,8 +2,8 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>Back scraping, cupping and moxibustion (jobs 7 to 9), each entered from the service menu.</summary>
-public class TreatmentTests2
+/// <summary>Back scraping, cupping and moxibustion, each entered from the service menu.</summary>
+public class ScrapingCuppingMoxibustionTests
 {
     // The tool offer opens because tools are locked; Cancel closes it, and the menu slides away.
     static string Enter(string service) =>
