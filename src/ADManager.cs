@@ -27,10 +27,10 @@ public class ADGGType : MonoBehaviour
 
     private void OnEnable()
     {
-        Invoke(nameof(iv), 0.01f);
+        Invoke(nameof(HideWhenAdsOff), 0.01f);
     }
 
-    void iv()
+    void HideWhenAdsOff()
     {
         if (ADManager._instance.ggtype == 0)
         {

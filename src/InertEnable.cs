@@ -16,17 +16,17 @@ public class InertEnable : MonoBehaviour
        
         if (isdelay)
         {
-            Invoke(nameof(iv), 0.01f);
+            Invoke(nameof(TryShowInsert), 0.01f);
         }
         else
         {
-            iv();
+            TryShowInsert();
         }
      
        
     }
 
-    void iv()
+    void TryShowInsert()
     {
         print(gameObject.name + "==onenable"+ intime.ToString());
         if (intime > ADManager._instance.startAdtime)

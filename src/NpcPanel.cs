@@ -38,9 +38,9 @@ public class NpcPanel : BasePanel
 	{
 		// currentCloth indexes npcName, npcDialog, sprites and cloths, so all of them must be at
 		// least as long as the number of outfits.
-		var x = Singleton<GameDataManager>.GetInstance.data.currentCloth;
-		npcName.text = SingletonMono<GameManager>.GetInstance.VIPRoomData.npc.npcName[x];
-		infoMsg.text = SingletonMono<GameManager>.GetInstance.VIPRoomData.npc.npcDialog[x];
+		var currentCloth = Singleton<GameDataManager>.GetInstance.data.currentCloth;
+		npcName.text = SingletonMono<GameManager>.GetInstance.VIPRoomData.npc.npcName[currentCloth];
+		infoMsg.text = SingletonMono<GameManager>.GetInstance.VIPRoomData.npc.npcDialog[currentCloth];
 		// The dialog text holds the two characters backslash-n in place of line breaks, so they
 		// are replaced with real newlines here.
 		infoMsg.text = infoMsg.text.Replace("\\n", "\n");
@@ -117,7 +117,7 @@ public class NpcPanel : BasePanel
 
 		// Clicking the current outfit from code applies its name, avatar, NPC and highlight when
 		// the panel opens.
-		cloths[x].onClick.Invoke();
+		cloths[currentCloth].onClick.Invoke();
 
 		
 
